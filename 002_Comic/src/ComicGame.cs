@@ -42,7 +42,7 @@ namespace Comic
             PixSaveState.Load();
 
 			RequireReadableImages = false;
-			DefaultImagePath = "Textures\\SpriteSheet";
+			DefaultImagePath = "Textures/SpriteSheet";
 			ImageManifest manifest = DeserializeXml(Path.Combine(DefaultImagePath, "ImageManifest.xml"), typeof(ImageManifest)) as ImageManifest;
 			LoadImageManifest(manifest); 
 			RequireReadableImages = true;

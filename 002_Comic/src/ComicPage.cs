@@ -4,7 +4,7 @@ using System.Linq;
 using System.IO;
 using PixelEngine;
 using BitMiracle.LibJpeg;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 
 namespace Comic
 {
@@ -125,7 +125,7 @@ namespace Comic
         #region IComparable implementation
         public int CompareTo(object obj)
         {
-            return ArchiveEntry.FilePath.CompareTo((obj as ComicPage).ArchiveEntry.FilePath);
+            return ArchiveEntry.Key.CompareTo((obj as ComicPage).ArchiveEntry.Key);
         }
         #endregion
 
@@ -135,7 +135,7 @@ namespace Comic
             {
                 ComicViewer.Instance.SetDebugText("UnRar Image");
 
-                string ext = Path.GetExtension(ArchiveEntry.FilePath).ToLower();
+                string ext = Path.GetExtension(ArchiveEntry.Key).ToLower();
 
                 if (ComicPage.SafeMode && (ext == ".jpg" || ext == ".jpeg"))
                 {

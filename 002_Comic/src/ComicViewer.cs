@@ -184,14 +184,14 @@ namespace Comic
 				archiveFile = PixGame.Instance.OpenSaveFile(archivePath, true, false);
                 // Streams are kept open because pages read their entries later, after this method
                 // returns; archiveFile is disposed in Stop.
-                var archive = SharpCompress.Archive.ArchiveFactory.Open(archiveFile, SharpCompress.Common.Options.KeepStreamsOpen);
+                var archive = SharpCompress.Archives.ArchiveFactory.Open(archiveFile, new SharpCompress.Readers.ReaderOptions { LeaveStreamOpen = true });
                 foreach (var entry in archive.Entries)
                 {
                     // Skip directories
                     if (entry.IsDirectory) continue;
 
                     // Make sure this appears to be an image file we can read
-                    string extUpper = Path.GetExtension(entry.FilePath).ToUpper();
+                    string extUpper = Path.GetExtension(entry.Key).ToUpper();
                     // Only these image extensions become pages; other entries in the archive are
                     // ignored.
                     if (extUpper != ".JPG" && extUpper != ".JPEG" && extUpper != ".PNG" && extUpper != ".GIF" && extUpper != ".BMP") continue;

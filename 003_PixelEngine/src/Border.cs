@@ -42,7 +42,7 @@ namespace PixelEngine
                 borderThickness = value;
                 // The thickness is used as the wrap size on all four sides, so the child is inset
                 // by it. Thickness 4 leaves the child 8 smaller in width and height.
-                leftWrapWdith = rightWrapWidth = topWrapHeight = bottomWrapHeight = borderThickness;
+                leftWrapWidth = rightWrapWidth = topWrapHeight = bottomWrapHeight = borderThickness;
             }
         }
 

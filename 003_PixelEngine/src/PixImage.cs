@@ -69,6 +69,37 @@ namespace PixelEngine
 			Texture = new Texture2D(data, false, PixelFormat.Rgba);
 		}
 		
+		/// <summary>
+		/// Keeps the decoded image, so GetData can read its pixels back.
+		/// </summary>
+		public PixImage(Image image)
+		{
+			this.image = image;
+			image.Decode();
+			Texture = new Texture2D(image.Size.Width, image.Size.Height, false, PixelFormat.Rgba);
+			texture.SetPixels(0, image.ToBuffer());
+		}
+		
+		/// <summary>
+		/// An image of the given colours, row by row, so pixel (x,y) is colors[x + y × width].
+		/// </summary>
+		public static PixImage FromColorData(PixColor[] colors, int width, int height)
+		{
+			byte[] bytes = new byte[width * height * 4];
+			for(int i = 0; i < colors.Length; i++)
+			{
+				bytes[i * 4] = colors[i].R;
+				bytes[i * 4 + 1] = colors[i].G;
+				bytes[i * 4 + 2] = colors[i].B;
+				bytes[i * 4 + 3] = colors[i].A;
+			}
+			
+			PixImage pixImage = new PixImage(new Texture2D(width, height, false, PixelFormat.Rgba));
+			pixImage.texture.SetPixels(0, bytes);
+			pixImage.data = colors;
+			return pixImage;
+		}
+		
         public PixColor[] CacheData()
         {
 			// Sub-images cache from their base, so the whole sheet's pixels are returned rather

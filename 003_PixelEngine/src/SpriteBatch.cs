@@ -279,6 +279,46 @@ namespace PixelEngine
         }
 
         /// <summary>
+        /// Draws what was queued since Begin: sorted largest depth first when sorting, in runs of
+        /// quads that share a texture.
+        /// </summary>
+        public void End()
+        {
+            if (items.Count == 0) return;
+
+            if (sortByDepth)
+            {
+                items.Sort(CompareItemsDescending);
+            }
+
+            if (items.Count > currentBatchSize)
+            {
+                ResizeBuffer(items.Count);
+            }
+
+            for (int i = 0; i < items.Count; i++)
+            {
+                Array.Copy(items[i].Vertices, 0, vertices, i * 4, 4);
+            }
+            vertexBuffer.SetVertices(vertices);
+
+            graphicsContext.SetShaderProgram(shaderProgram);
+            shaderProgram.SetUniformValue(shaderProgram.FindUniform("WorldViewProj"), ref transform);
+            graphicsContext.SetVertexBuffer(0, vertexBuffer);
+
+            int runStart = 0;
+            for (int i = 1; i <= items.Count; i++)
+            {
+                if (i == items.Count || items[i].Texture != items[runStart].Texture)
+                {
+                    graphicsContext.SetTexture(0, items[runStart].Texture);
+                    graphicsContext.DrawArrays(DrawMode.Triangles, runStart * 6, (i - runStart) * 6);
+                    runStart = i;
+                }
+            }
+        }
+
+        /// <summary>
         /// Flips the argument order so a sort puts the largest depth first.
         /// </summary>
         private static int CompareItemsDescending(SpriteBatchItem x, SpriteBatchItem y)

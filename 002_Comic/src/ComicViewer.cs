@@ -19,6 +19,7 @@ namespace Comic
         TextBlock debugText;
 
         Thread cacheAllThread;
+        bool firstViewing;
 
         /// <summary>
         /// Compared in lower case; the order also sets which archive is opened when a folder holds
@@ -128,6 +129,12 @@ namespace Comic
             GoToPage(bookmarkedPage);
             scene.AddObject(currentSprite);
 
+            // A comic never cached before waits behind the caching progress until every page is in.
+            if (firstViewing)
+            {
+                ShowPopup(new ImageCachePopup() { CloseAction = ClosePopup });
+            }
+
             if (!PixSaveState.HasKey("InitialCacheInfo"))
             {
                 ShowPopup("Note that comic archives are extracted and\ncached on first viewing. This makes page\nnavigation slower than normal at first.",
@@ -219,6 +226,7 @@ namespace Comic
             }
 
 
+            firstViewing = !PixGame.Instance.SaveFileExists(Path.Combine(ComicDirectory, "_cachedpages"));
             ComicPage.SafeMode = safeMode;
             // Caching runs on its own thread so the viewer can open while the rest of the pages
             // are extracted.
@@ -332,6 +340,12 @@ namespace Comic
         public override void Update(float secondsElapsed)
         {
             base.Update(secondsElapsed);
+
+            // Set once the caching thread has cached every page; ImageCachePopup waits for it.
+            if (!AllPagesLoaded)
+            {
+                AllPagesLoaded = Pages.TrueForAll(page => page.IsCached);
+            }
 
 			if (velocity != 0)
             {

@@ -51,6 +51,19 @@ namespace PixelEngine
             PixGame.Instance.UserInterface.RootUIElement = dock;
         }
 
+        /// <summary>
+        /// Popups still open belong to this screen, so they close with it and stop taking the
+        /// input of the next one.
+        /// </summary>
+        public override void Stop()
+        {
+            base.Stop();
+            while (popups.Count > 0)
+            {
+                ClosePopup();
+            }
+        }
+
         public void ShowPopup(string text, params DialogInput[] inputs)
 		{
 			InputDialog dialog = new InputDialog(popupNinePatch, new TextBlock(text) { TextColor = PopupTextColor }, inputs);

@@ -1,0 +1,284 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Microsoft.Xna.Framework;
+using PixelEngine;
+using Sce.PlayStation.Core.Environment;
+using Xunit;
+
+namespace ComicTests
+{
+    /// <summary>
+    /// The engine's own services, on the program's game and host.
+    /// </summary>
+    public class EngineTests
+    {
+        /// <summary>
+        /// Stands in for a screen that takes every gesture.
+        /// </summary>
+        class GestureRecorder : UIElement
+        {
+            public List<PixGesture> Gestures = new List<PixGesture>();
+
+            public override bool HandleGesture(PixGesture gesture)
+            {
+                Gestures.Add(gesture);
+                return true;
+            }
+        }
+
+        [Fact]
+        public void ButtonsDriveMappingsAndAxes()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixInputManager input = PixGameBase.InputManager;
+
+                InputLines.Send("Down");
+                driver.Frames(1);
+                Assert.True(input.WasPressed("MenuNext"));
+                Assert.True(input.IsDown("MenuDown"));
+                Assert.Equal(-1f, input.GetAxis("MoveUpDown"));
+                Assert.Equal(0f, input.GetAxis("MoveLeftRight"));
+
+                driver.Frames(1);
+                Assert.True(input.WasReleased("MenuNext"));
+                Assert.False(input.IsDown("MenuNext"));
+                Assert.Equal(0f, input.GetAxis("MoveUpDown"));
+
+                // The stick's axis reads the d-pad; the second axis under the name reads mappings
+                // by name, such as a name pressed by the program.
+                InputLines.Send("Left");
+                driver.Frames(1);
+                Assert.Equal(-1f, input.GetAxis("MoveLeftRight"));
+                input.AddPressed("Right");
+                driver.Frames(1);
+                Assert.False(input.IsDown("Right"));
+                input.AddPressed("Right");
+                Assert.Equal(1f, input.GetAxis("MoveLeftRight"));
+                driver.Frames(1);
+                Assert.True(input.WasClicked("Right"));
+            }
+        }
+
+        [Fact]
+        public void TouchesMakeGestures()
+        {
+            using (Driver driver = new Driver())
+            {
+                GestureRecorder recorder = new GestureRecorder() { HorizontalAlignment = EHorizontalAlignment.Stretch, VerticalAlignment = EVerticalAlignment.Stretch };
+                PixGame.Instance.SetGameState(new PixGameState() { Name = "Gestures" }, true, true);
+                PixGame.Instance.UserInterface.RootUIElement = recorder;
+
+                driver.Input("tap 100 200", "tap 100 200");
+                driver.Frames(20);
+                driver.Input("hold 300 300", "drag 100 300 500 300");
+
+                List<PixGesture> gestures = recorder.Gestures;
+                Assert.Equal(new[] { EPixGestureType.Tap, EPixGestureType.DoubleTap, EPixGestureType.LongPress },
+                             gestures.Take(3).Select(gesture => gesture.GestureType));
+                Assert.True(Vector2.Distance(new Vector2(100, 200), gestures[0].Position) < 0.01f);
+                Assert.True(Vector2.Distance(new Vector2(300, 300), gestures[2].Position) < 0.01f);
+
+                // The drag scrolls ten steps of 40, then the release flicks from where it started.
+                List<PixGesture> drags = gestures.Skip(3).Take(10).ToList();
+                Assert.All(drags, gesture => Assert.Equal(EPixGestureType.Scroll, gesture.GestureType));
+                Assert.Equal(400, drags.Sum(gesture => gesture.Delta.X), 2);
+                PixGesture flick = gestures.Last();
+                Assert.Equal(EPixGestureType.Flick, flick.GestureType);
+                Assert.True(Vector2.Distance(new Vector2(100, 300), flick.Position) < 0.01f);
+                Assert.True(flick.Delta.X > 1000 && flick.Delta.Y == 0);
+                Assert.Equal(14, gestures.Count);
+            }
+        }
+
+        [Fact]
+        public void ParticlesAreEmittedMovedAndExpired()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixParticleSystem system = new PixParticleSystem(PixImageGen.CreateSinglePixelImage(PixColor.White), 1, 1, 4);
+                system.AddParticleType("spark", new SimplePhysicsParticle() { DX = 120, Duration = 0.25f });
+                PixGame.Instance.AddObject(system);
+
+                PixParticle particle = system.Emit("spark", 10, 20, 0.5f);
+                driver.Frames(6);
+                Assert.True(particle.X > 10);
+                Assert.Equal(20, particle.Y);
+                Assert.True(particle.Alpha < 1);
+                Assert.Equal(1, system.ActiveParticles.CurrentCount);
+
+                driver.Frames(15);
+                Assert.Equal(0, system.ActiveParticles.CurrentCount);
+            }
+        }
+
+        [Fact]
+        public void ScriptedSequenceStepsByTimeAndByFinishCheck()
+        {
+            using (Driver driver = new Driver())
+            {
+                List<string> started = new List<string>();
+                bool finished = false;
+                ScriptedSequence sequence = new ScriptedSequence()
+                {
+                    Steps = new[]
+                    {
+                        new SequenceStep() { StartAction = () => started.Add("timed"), StepLengthSeconds = 0.1f },
+                        new SequenceStep() { StartAction = () => started.Add("checked"), FinishCheck = s => finished },
+                        new SequenceStep() { StartAction = () => started.Add("last"), StepLengthSeconds = 10 }
+                    }
+                };
+                PixGame.Instance.AddObject(sequence);
+                sequence.Start();
+
+                driver.Frames(3);
+                Assert.Equal(new[] { "timed" }, started);
+                driver.Frames(6);
+                Assert.Equal(new[] { "timed", "checked" }, started);
+                driver.Frames(10);
+                Assert.Equal(2, started.Count);
+                finished = true;
+                driver.Frames(1);
+                Assert.Equal(new[] { "timed", "checked", "last" }, started);
+            }
+        }
+
+        [Fact]
+        public void RandomBucketDrawsEveryItemOnceACycle()
+        {
+            RandomBucket<int> bucket = new RandomBucket<int>(new PixRandom(7)).Add(1).Add(2).Add(3, 2);
+            for (int cycle = 0; cycle < 3; cycle++)
+            {
+                List<int> drawn = new List<int>();
+                for (int i = 0; i < 4; i++) drawn.Add(bucket.Choose());
+                drawn.Sort();
+                Assert.Equal(new[] { 1, 2, 3, 3 }, drawn);
+            }
+        }
+
+        [Fact]
+        public void ThreadSafeListsKeepOrderWhileItemsAreRemoved()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixObject far = new PixObject() { Depth = 9 }, middle = new PixObject() { Depth = 5 };
+                PixObject newMiddle = new PixObject() { Depth = 5 }, near = new PixObject() { Depth = 2 };
+                PixScene scene = PixGame.Instance.Scene;
+                scene.RemoveAllObjects();
+                foreach (PixObject obj in new[] { near, middle, far, newMiddle }) scene.AddObject(obj);
+
+                // Deepest first; an equal depth goes before the one already there.
+                Assert.Equal(new[] { far, newMiddle, middle, near }, Enumerate(scene.Objects));
+
+                List<PixObject> visited = new List<PixObject>();
+                foreach (PixObject obj in scene.Objects)
+                {
+                    visited.Add(obj);
+                    if (obj.Depth == 5) scene.RemoveObject(obj);
+                }
+                Assert.Equal(new[] { far, newMiddle, middle, near }, visited);
+                Assert.Equal(new[] { far, near }, Enumerate(scene.Objects));
+
+                scene.RemoveAllObjectsExcept(near);
+                Assert.Equal(new[] { near }, Enumerate(scene.Objects));
+                Assert.Equal(1, scene.Objects.CurrentCount);
+            }
+        }
+
+        static List<PixObject> Enumerate(OrderedThreadSafeList<PixObject> list)
+        {
+            List<PixObject> items = new List<PixObject>();
+            foreach (PixObject obj in list) items.Add(obj);
+            return items;
+        }
+
+        [Fact]
+        public void SaveStateIsKeptAcrossSaveAndLoad()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixSaveState.SetInt("Answer", 42);
+                PixSaveState.SetBool("Seen", true);
+                PixSaveState.Save();
+                Assert.True(File.Exists("/Documents/SaveState.xml"));
+
+                PixSaveState.SetInt("Answer", 1);
+                PixSaveState.Load();
+                int answer = 0;
+                Assert.True(PixSaveState.TryGetInt("Answer", ref answer));
+                Assert.Equal(42, answer);
+                Assert.True(PixSaveState.HasKey("Seen"));
+                Assert.False(PixSaveState.TryGetInt("Missing", ref answer));
+                Assert.Equal(42, answer);
+            }
+        }
+
+        [Fact]
+        public void StorageKeepsFilesAndFoldersUnderDocuments()
+        {
+            using (Driver driver = new Driver())
+            {
+                StorageManager storage = PixGame.Instance.StorageManager;
+                storage.CreateDirectory("Shelf/Box");
+                using (Stream file = PixGame.Instance.OpenSaveFile("Shelf/note.bin", false, true)) file.WriteByte(7);
+
+                Assert.True(File.Exists("/Documents/Shelf/note.bin"));
+                Assert.Equal(new[] { "note.bin" }, storage.GetFileNames("Shelf"));
+                Assert.Equal(new[] { "Box" }, storage.GetDirectoryNames("Shelf"));
+                using (Stream file = PixGame.Instance.OpenSaveFile("Shelf/note.bin", true, false)) Assert.Equal(7, file.ReadByte());
+
+                PixGame.Instance.DeleteSaveFile("Shelf/note.bin");
+                storage.DeleteDirectory("Shelf/Box");
+                Assert.False(PixGame.Instance.SaveFileExists("Shelf/note.bin"));
+                Assert.Empty(storage.GetDirectoryNames("Shelf"));
+            }
+        }
+
+        [Fact]
+        public void FontMeasuresAndDrawsText()
+        {
+            using (Driver driver = new Driver())
+            {
+                // The placeholder font is the 8x8 grid; the reader narrows its spacing by 2.
+                PixFont font = PixGame.Instance.DefaultFont;
+                Assert.Equal(new Rectangle(8, 0, 8, 8), font.GetGlyph('B'));
+                Assert.Equal(new Rectangle(8, 0, 8, 8), font.GetGlyph('b'));
+                Assert.Equal(new Rectangle(16, 8, 8, 8), font.GetGlyph('2'));
+
+                float width, height;
+                font.MeasureString(new StringBuilder("Ab\nc"), out width, out height);
+                Assert.Equal(12, width);
+                Assert.Equal(16, height);
+
+                TextBlock text = new TextBlock("Abc") { HorizontalPadding = 1 };
+                PixGame.Instance.SetGameState(new PixGameState() { Name = "Text" }, true, true);
+                PixGame.Instance.UserInterface.RootUIElement = text;
+                driver.Frames(2);
+                Assert.Equal(18, text.ContentLayout.Width);
+                Assert.Equal(new Vector2(1, 0), new Vector2(text.PixText.X, text.PixText.Y));
+            }
+        }
+
+        [Fact]
+        public void SoundsAndBackgroundMusicPlay()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixGame.Instance.PlaySound("Swipe");
+                PixGame.Instance.PlaySound("Swipe", 0);
+                Assert.Equal("Sound: Swipe\n", driver.Output.ToString());
+
+                PixGame.Instance.AddMusic("Theme", "Audio/MenuMove");
+                Assert.True(PixGame.Instance.PlayBackgroundMusic("Theme", 0, 0.2f));
+                Assert.True(PixGame.Instance.PlayBackgroundMusic("Theme"));
+                driver.Frames(20);
+                Assert.Equal("Sound: Swipe\nSound: MenuMove\n", driver.Output.ToString());
+
+                PixGame.Instance.MusicEnabled = false;
+                Assert.False(PixGame.Instance.PlayBackgroundMusic("Theme"));
+            }
+        }
+    }
+}

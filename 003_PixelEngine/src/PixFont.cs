@@ -108,7 +108,7 @@ namespace PixelEngine
 				// share row 0, digits 0-9 sit on row 1, and all other glyphs keep a default cell.
 				rowHeight = 8;
 				for (int i = 0; i < numGlyphs; i++) {
-					glyphs[i] = new Rectangle(height - 8, width - 8, 8, 8);
+					glyphs[i] = new Rectangle(width - 8, height - 8, 8, 8);
 				}
 				int z;
 				for (int i = 0; i < 26; i++) {

@@ -783,7 +783,8 @@ namespace PixelEngine
 				}
 				else if(musicFadeOutSeconds == 0)
 				{
-					StopBackgroundMusic();
+					// Keeps musicToPlay, the track just asked for.
+					StopBackgroundMusic(false);
 					FadeMusicIn();
 					return true;
 				}
@@ -998,16 +999,13 @@ namespace PixelEngine
                     musicSeconds += secondsElapsed;
                     if (musicSeconds > musicFadeOutSeconds)
                     {
-                        // Once the fade out is done, the old track is dropped; the next track
-                        // starts only if a fade in was asked for.
+                        // Once the fade out is done, the old track is dropped and the next track
+                        // starts, faded in if a fade in was asked for.
                         musicFadeOutSeconds = 0;
                         backgroundMusic.Stop();
                         backgroundMusic = null;
 						
-						if(musicFadeInSeconds > 0)
-						{
-							FadeMusicIn();
-						}
+						FadeMusicIn();
                     }
                     else
                     {

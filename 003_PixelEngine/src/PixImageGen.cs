@@ -4,8 +4,8 @@ namespace PixelEngine
 {
     /// <summary>
     /// Static helpers that build PixImage color arrays. All pixel access goes through
-    /// SetTexturePixel and GetTexturePixel, which index as x + y * height, so the height passed in
-    /// must match the one used to build the array.
+    /// SetTexturePixel and GetTexturePixel, which index row by row as x + y * width, as
+    /// PixImage.GetData and FromColorData do, so the width passed in must match the array's.
     /// </summary>
     public class PixImageGen
     {
@@ -16,7 +16,7 @@ namespace PixelEngine
         /// <param name="color">The color of the image.</param>
         public static PixImage CreateSinglePixelImage(PixColor color)
         {
-            // A one-element array with height 1 puts (0, 0) at index 0.
+            // A one-element array with width 1 puts (0, 0) at index 0.
             PixColor[] colorData = new PixColor[1];
             SetTexturePixel(ref colorData, 1, 0, 0, color);
 
@@ -60,13 +60,11 @@ namespace PixelEngine
                     // outline color.
                     if (x < outlineWidth || x >= width - outlineWidth || y < outlineWidth || y >= height - outlineWidth)
                     {
-                        // The index is x + y * height. For square images this matches row-major
-                        // order; for non-square images it differs from x + y * width.
-                        SetTexturePixel(ref colorData, height, x, y, outlineColor);
+                        SetTexturePixel(ref colorData, width, x, y, outlineColor);
                     }
                     else
                     {
-                        SetTexturePixel(ref colorData, height, x, y, fillColor);
+                        SetTexturePixel(ref colorData, width, x, y, fillColor);
                     }
                 }
             }
@@ -106,11 +104,11 @@ namespace PixelEngine
                         {
                             if (isFirstColor)
                             {
-                                SetTexturePixel(ref colorData, height, x * gridSize + px, y * gridSize + py, color1);
+                                SetTexturePixel(ref colorData, width, x * gridSize + px, y * gridSize + py, color1);
                             }
                             else
                             {
-                                SetTexturePixel(ref colorData, height, x * gridSize + px, y * gridSize + py, color2);
+                                SetTexturePixel(ref colorData, width, x * gridSize + px, y * gridSize + py, color2);
                             }
                         }
                     }
@@ -142,9 +140,8 @@ namespace PixelEngine
                 for (int y = 0; y < destHeight; y++)
                 {
                     // Each destination pixel copies the top-left source pixel of its block, with
-                    // no averaging. The source index uses the source height and the destination
-                    // index uses the destination height.
-                    SetTexturePixel(ref colorData, destHeight, x, y, GetTexturePixel(ref sourceImageData, sourceImage.Height, x * decimationFactor, y * decimationFactor));
+                    // no averaging. The source data is as wide as the source texture.
+                    SetTexturePixel(ref colorData, destWidth, x, y, GetTexturePixel(ref sourceImageData, sourceImage.ActualWidth, x * decimationFactor, y * decimationFactor));
                 }
             }
 
@@ -156,15 +153,15 @@ namespace PixelEngine
         /// Sets a texel within a texture.
         /// </summary>
         /// <param name="data">The texture data array.</param>
-        /// <param name="height">Height.</param>
+        /// <param name="width">Width.</param>
         /// <param name="x">Texel X.</param>
         /// <param name="y">Texel Y.</param>
         /// <param name="color">Color.</param>
-        public static void SetTexturePixel(ref PixColor[] data, int height, int x, int y, PixColor color)
+        public static void SetTexturePixel(ref PixColor[] data, int width, int x, int y, PixColor color)
         {
-            // Row stride is height, not width. Callers must pass the same height the array was
-            // laid out with, or writes land in the wrong place or out of range.
-            data[x + (y * height)] = color;
+            // Callers must pass the width the array was laid out with, or writes land in the
+            // wrong place or out of range.
+            data[x + (y * width)] = color;
         }
 
 
@@ -173,13 +170,13 @@ namespace PixelEngine
         /// </summary>
         /// <returns>The texture pixel.</returns>
         /// <param name="data">The texture data array.</param>
-        /// <param name="height">Image height.</param>
+        /// <param name="width">Image width.</param>
         /// <param name="x">Texel X.</param>
         /// <param name="y">Texel Y.</param>
-        public static PixColor GetTexturePixel(ref PixColor[] data, int height, int x, int y)
+        public static PixColor GetTexturePixel(ref PixColor[] data, int width, int x, int y)
         {
-            // Uses the same x + y * height layout as SetTexturePixel, so reads and writes agree.
-            return data[x + (y * height)];
+            // Uses the same x + y * width layout as SetTexturePixel, so reads and writes agree.
+            return data[x + (y * width)];
         }
     }
 }

@@ -731,6 +731,7 @@ namespace PixelEngine
                 
                 // Now that we have the time elapsed, see if we should sample velocity.
                 status.NumSamples++;
+                status.SecondsSinceLastVelocitySample += status.LastSecondsElapsed;
                 // Velocity is sampled every 4th event. Short touches that end before 4 events get
                 // one sample on release, so a quick flick still has a velocity.
                 if (status.NumSamples % 4 == 0 || (pixTouch.TouchState == EPixTouchState.Released && status.NumSamples < 4))
@@ -746,12 +747,6 @@ namespace PixelEngine
                         status.PositionOfLastVelocitySample = pixTouch.Position;
                         status.SecondsSinceLastVelocitySample = 0f;
                     }
-                }
-                else
-                {
-                    // On sampling frames the current frame's time is not added. Timing comes from
-                    // whole frames between samples.
-                    status.SecondsSinceLastVelocitySample += status.LastSecondsElapsed;
                 }
                 
                 // Get the distance between the start and the end of the touch.

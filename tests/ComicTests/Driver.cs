@@ -5,6 +5,7 @@ using System.IO.Compression;
 using Comic;
 using PixelEngine;
 using Sce.PlayStation.Core.Environment;
+using StbImageWriteSharp;
 using Xunit;
 
 // The engine is one instance (PixGame.Instance) and the roots are shared, so tests run one at a time.
@@ -102,6 +103,40 @@ namespace ComicTests
         {
             UILayout layout = element.ContentLayout;
             return "tap " + (int)(layout.Offset.X + layout.Width / 2) + " " + (int)(layout.Offset.Y + layout.Height / 2);
+        }
+
+        /// <summary>
+        /// A page image of one colour, as PNG or JPEG.
+        /// </summary>
+        public static byte[] Page(bool jpeg, int width, int height, byte red, byte green, byte blue)
+        {
+            byte[] pixels = new byte[width * height * 3];
+            for (int i = 0; i < pixels.Length; i += 3)
+            {
+                pixels[i] = red;
+                pixels[i + 1] = green;
+                pixels[i + 2] = blue;
+            }
+            MemoryStream image = new MemoryStream();
+            if (jpeg) new ImageWriter().WriteJpg(pixels, width, height, ColorComponents.RedGreenBlue, image, 95);
+            else new ImageWriter().WritePng(pixels, width, height, ColorComponents.RedGreenBlue, image);
+            return image.ToArray();
+        }
+
+        /// <summary>
+        /// A zip of the entries, as an archive file's bytes.
+        /// </summary>
+        public static byte[] Zip(params (string path, byte[] data)[] entries)
+        {
+            MemoryStream zip = new MemoryStream();
+            using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            {
+                foreach (var entry in entries)
+                {
+                    using (Stream stream = archive.CreateEntry(entry.path).Open()) stream.Write(entry.data, 0, entry.data.Length);
+                }
+            }
+            return zip.ToArray();
         }
 
         public void Dispose()

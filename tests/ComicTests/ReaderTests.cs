@@ -1,0 +1,307 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Comic;
+using PixelEngine;
+using Xunit;
+
+namespace ComicTests
+{
+    /// <summary>
+    /// The reader's jobs, through the program as AppMain joins it, driven by input lines.
+    /// </summary>
+    public class ReaderTests
+    {
+        /// <summary>
+        /// Red and green 480x1000 PNG pages and a blue 960x2000 JPEG, stored out of order.
+        /// </summary>
+        static void AddHero()
+        {
+            Directory.CreateDirectory("/Documents/Comics/Hero");
+            File.WriteAllBytes("/Documents/Comics/Hero/Hero.cbz", Driver.Zip(
+                ("c/3.jpg", Driver.Page(true, 960, 2000, 0, 0, 255)),
+                ("a/1.png", Driver.Page(false, 480, 1000, 255, 0, 0)),
+                ("notes.txt", new byte[] { 1 }),
+                ("b/2.png", Driver.Page(false, 480, 1000, 0, 255, 0))));
+        }
+
+        /// <summary>
+        /// From the main menu: the comic list, the first comic, and past the first-viewing note and
+        /// the caching popup.
+        /// </summary>
+        static void OpenFirstComic(Driver driver)
+        {
+            if (PixGame.Instance.CurrentGameStateName != "ComicViewer") driver.Input("Cross", "Cross");
+            if (Driver.Shows("Note that")) driver.Input("Cross");
+            for (int frame = 0; frame < 300 && Driver.Shows("Caching"); frame++) driver.Frames(1);
+            Assert.Equal("ComicViewer", PixGame.Instance.CurrentGameStateName);
+            Assert.False(Driver.Shows("Caching"));
+        }
+
+        static ushort ShownPixel()
+        {
+            PixSprite page = (PixSprite)PixGame.Instance.Scene.Objects.First.Value;
+            return BitConverter.ToUInt16(page.Image.Texture.Pixels, 0);
+        }
+
+        static TextTouchButton MenuButton(string name)
+        {
+            return Driver.All<TextTouchButton>().Single(button => button.Name == name);
+        }
+
+        [Fact]
+        public void StartLoadsContentAndShowsTheMainMenu()
+        {
+            using (Driver driver = new Driver())
+            {
+                Assert.Equal("MainMenu", PixGame.Instance.CurrentGameStateName);
+                Assert.Equal(24, PixGame.Instance.GetImage("ButtonPressed").Width);
+                Assert.Equal(8, PixGame.Instance.DefaultFont.RowHeight);
+                Assert.True(Driver.Shows("Comic List") && Driver.Shows("Dropbox") && Driver.Shows("About"));
+            }
+        }
+
+        [Fact]
+        public void MainMenuLeadsToTheListDropboxAndAbout()
+        {
+            using (Driver driver = new Driver())
+            {
+                driver.Input("Cross");
+                Assert.Equal("ComicSelector", PixGame.Instance.CurrentGameStateName);
+                driver.Input("Circle", "Triangle");
+                Assert.Equal("MainMenu", PixGame.Instance.CurrentGameStateName);
+
+                driver.Input("Down", "Cross");
+                Assert.Equal("StorageViewer", PixGame.Instance.CurrentGameStateName);
+                driver.Input("cancel", "Circle");
+                Assert.Equal("MainMenu", PixGame.Instance.CurrentGameStateName);
+
+                driver.Input("Down", "Cross");
+                Assert.True(Driver.Shows("ComicStation v1.2"));
+                driver.Input("Triangle");
+                driver.Input(Driver.TapOn(Driver.All<LogoTouchButton>()[0]));
+                driver.Input(Driver.TapOn(Driver.All<LogoTouchButton>()[1]));
+                Assert.Equal("Browser: http://www.studio.example/p/playstation-mobile.html\n" +
+                             "Browser: http://facebook.com/brarafensoftware\n" +
+                             "Browser: http://twitter.com/BrarafenSoft\n",
+                             string.Concat(driver.Output.ToString().Split('\n').Where(line => line.StartsWith("Browser")).Select(line => line + "\n")));
+                driver.Input("Cross");
+                Assert.Null(Driver.Find<AboutDialog>());
+            }
+        }
+
+        [Fact]
+        public void ComicListShowsEachFolderAndOffersDropboxWhenEmpty()
+        {
+            using (Driver driver = new Driver())
+            {
+                driver.Input("Cross");
+                Assert.True(Driver.Shows("any comics"));
+                driver.Input("Cross");
+                Assert.Equal("StorageViewer", PixGame.Instance.CurrentGameStateName);
+                driver.Input("cancel", "Circle");
+
+                Directory.CreateDirectory("/Documents/Comics/Alpha");
+                Directory.CreateDirectory("/Documents/Comics/Beta");
+                driver.Input("Cross");
+                Assert.Equal(new[] { "Alpha", "Beta" }, Driver.Find<SwipeList>().Items.OrderBy(name => name));
+                Assert.False(Driver.Shows("any comics"));
+
+                driver.Input("Square");
+                Assert.True(Driver.Shows("Click a comic"));
+                driver.Input("Cross", "Triangle");
+                Assert.Equal("MainMenu", PixGame.Instance.CurrentGameStateName);
+            }
+        }
+
+        [Fact]
+        public void OpeningCachesSortedPagesAndShowsTheFirst()
+        {
+            using (Driver driver = new Driver())
+            {
+                AddHero();
+                // A first viewing: the note over the caching popup, which waits for every page.
+                driver.Input("Cross", "Cross");
+                Assert.True(Driver.Shows("Note that") && Driver.Shows("Caching Image Data"));
+                OpenFirstComic(driver);
+
+                ComicViewer viewer = ComicViewer.Instance;
+                Assert.Equal(new[] { "a/1.png", "b/2.png", "c/3.jpg" }, viewer.Pages.Select(page => page.ArchiveEntry.Key));
+                Assert.True(viewer.AllPagesLoaded);
+                Assert.Equal(new[] { "00001.raw", "00002.raw", "00003.raw", "Hero.cbz", "_cachedpages" },
+                             Directory.GetFiles("/Documents/Comics/Hero").Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
+
+                // Pages are cached at most 1475 high as RGB565: the blue page halves to 708x1475.
+                using (BinaryReader raw = new BinaryReader(File.OpenRead("/Documents/Comics/Hero/00003.raw")))
+                {
+                    Assert.Equal(708, raw.ReadInt32());
+                    Assert.Equal(1475, raw.ReadInt32());
+                }
+                Assert.Equal(0, viewer.PagePos);
+                Assert.Equal(0xF800, ShownPixel());
+                Assert.Equal(2f, PixGame.Instance.Camera.Zoom);
+                Assert.Equal(viewer.ScreenTop, PixGame.Instance.Camera.Position.Y);
+            }
+        }
+
+        [Fact]
+        public void PagesTurnByButtonsTapsFlicksAndTheMenuBar()
+        {
+            using (Driver driver = new Driver())
+            {
+                AddHero();
+                OpenFirstComic(driver);
+                ComicViewer viewer = ComicViewer.Instance;
+                List<int> pages = new List<int>();
+                // A quarter second between lines, so two taps are not a double tap.
+                Action<string[]> turn = lines => { driver.Frames(16); driver.Input(lines); pages.Add(viewer.PagePos); };
+
+                turn(new[] { "R" });
+                Assert.Equal(0x07E0, ShownPixel());
+                turn(new[] { "L" });
+                turn(new[] { "Cross" });
+                turn(new[] { "Circle" });
+                turn(new[] { "tap 900 272" });
+                turn(new[] { "tap 50 272" });
+                turn(new[] { "drag 800 272 100 272" });
+                turn(new[] { "drag 100 272 800 272" });
+                // Nothing before the first page.
+                turn(new[] { "L" });
+                Assert.Equal(new[] { 1, 0, 1, 0, 1, 0, 1, 0, 0 }, pages);
+                Assert.Contains("Sound: Swipe", driver.Output.ToString());
+
+                pages.Clear();
+                driver.Input("Start");
+                turn(new[] { Driver.TapOn(MenuButton("MBLastPage")) });
+                turn(new[] { Driver.TapOn(MenuButton("MBPrevPage")) });
+                turn(new[] { Driver.TapOn(MenuButton("MBFirstPage")) });
+                turn(new[] { Driver.TapOn(MenuButton("MBNextPage")) });
+                Assert.Equal(new[] { 2, 1, 0, 1 }, pages);
+                Assert.True(Driver.Shows("2/3"));
+            }
+        }
+
+        [Fact]
+        public void ScrollingStaysOnThePageAndTheMenuBarToggles()
+        {
+            using (Driver driver = new Driver())
+            {
+                AddHero();
+                OpenFirstComic(driver);
+                ComicViewer viewer = ComicViewer.Instance;
+                driver.Input("R", "R");
+                float top = viewer.ScreenTop;
+                Assert.Equal(top, PixGame.Instance.Camera.Position.Y);
+
+                driver.Input("drag 480 500 480 400");
+                float afterDrag = PixGame.Instance.Camera.Position.Y;
+                Assert.True(afterDrag > top);
+                for (int i = 0; i < 6; i++) driver.Input("drag 480 500 480 50");
+                driver.Frames(20);
+                Assert.Equal(viewer.ScreenBottom, PixGame.Instance.Camera.Position.Y);
+                for (int i = 0; i < 6; i++) driver.Input("drag 480 50 480 500");
+                driver.Frames(20);
+                Assert.Equal(top, PixGame.Instance.Camera.Position.Y);
+
+                // The stick, or the d-pad standing in for it, scrolls too.
+                driver.Input("Down");
+                Assert.True(PixGame.Instance.Camera.Position.Y > top);
+
+                ComicMenuBar menuBar = Driver.Find<ComicMenuBar>();
+                driver.Input("Start");
+                Assert.True(menuBar.Visible);
+                driver.Input("Select");
+                Assert.False(menuBar.Visible);
+                driver.Input("tap 480 100");
+                Assert.True(menuBar.Visible);
+                driver.Input("hold 480 100");
+                Assert.False(menuBar.Visible);
+            }
+        }
+
+        [Fact]
+        public void ExitKeepsTheBookmarkAndReopeningResumesThere()
+        {
+            using (Driver driver = new Driver())
+            {
+                AddHero();
+                OpenFirstComic(driver);
+                driver.Input("R", "R", "Start", "Triangle");
+                Assert.Equal("ComicSelector", PixGame.Instance.CurrentGameStateName);
+                Assert.Contains("Hero-LastRead\" Value=\"2\"", File.ReadAllText("/Documents/SaveState.xml"));
+
+                // The list is back on screen and takes input.
+                driver.Input("Cross");
+                Assert.Equal("ComicViewer", PixGame.Instance.CurrentGameStateName);
+                Assert.Equal(2, ComicViewer.Instance.PagePos);
+                Assert.False(Driver.Shows("Note that") || Driver.Shows("Caching"));
+            }
+        }
+
+        [Fact]
+        public void CorruptArchiveIsRefused()
+        {
+            using (Driver driver = new Driver())
+            {
+                Directory.CreateDirectory("/Documents/Comics/Broken");
+                File.WriteAllBytes("/Documents/Comics/Broken/Broken.cbz", new byte[] { 1, 2, 3, 4, 5 });
+                driver.Input("Cross", "Cross");
+                Assert.Equal("ComicSelector", PixGame.Instance.CurrentGameStateName);
+                Assert.True(Driver.Shows("Comic archive is corrupt"));
+            }
+        }
+
+        static string HoldRow(int row)
+        {
+            SwipeList list = Driver.Find<SwipeList>();
+            return "hold " + (int)(list.ContentLayout.Offset.X + list.ContentLayout.Width / 2) + " " + (int)(list.ContentLayout.Offset.Y + (row + 0.5f) * list.ItemHeight);
+        }
+
+        [Fact]
+        public void SafeModeDecodesJpegPagesIntoTheSameRawForm()
+        {
+            using (Driver driver = new Driver())
+            {
+                AddHero();
+                OpenFirstComic(driver);
+                byte[] cached = File.ReadAllBytes("/Documents/Comics/Hero/00003.raw");
+                driver.Input("Start", "Triangle");
+                foreach (string raw in Directory.GetFiles("/Documents/Comics/Hero", "*.raw")) File.Delete(raw);
+
+                driver.Input(HoldRow(0), "Cross");
+                Assert.True(ComicPage.SafeMode);
+                for (int frame = 0; frame < 300 && !ComicViewer.Instance.AllPagesLoaded; frame++) driver.Frames(1);
+
+                byte[] safe = File.ReadAllBytes("/Documents/Comics/Hero/00003.raw");
+                Assert.Equal(cached.Length, safe.Length);
+                Assert.Equal(cached.Take(8), safe.Take(8));
+                for (int i = 8; i < safe.Length; i += 2)
+                {
+                    int pixel = BitConverter.ToUInt16(safe, i);
+                    Assert.True(pixel >> 11 <= 1 && ((pixel >> 5) & 63) <= 2 && (pixel & 31) >= 30, "pixel " + i);
+                }
+            }
+        }
+
+        [Fact]
+        public void HoldingARowDeletesTheComicOrOnlyItsCache()
+        {
+            using (Driver driver = new Driver())
+            {
+                AddHero();
+                OpenFirstComic(driver);
+                driver.Input("Start", "Triangle");
+
+                // Delete Image Cache keeps only the archive.
+                driver.Input(HoldRow(0), "Down", "Down", "Cross", "Cross");
+                Assert.Equal(new[] { "/Documents/Comics/Hero/Hero.cbz" }, Directory.GetFiles("/Documents/Comics/Hero"));
+
+                // Delete Local Content removes the folder and its row.
+                driver.Input(HoldRow(0), "Down", "Cross", "Cross");
+                Assert.False(Directory.Exists("/Documents/Comics/Hero"));
+                Assert.Empty(Driver.Find<SwipeList>().Items);
+            }
+        }
+    }
+}

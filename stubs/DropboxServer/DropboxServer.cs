@@ -10,7 +10,7 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 
-namespace DropboxServer
+namespace DropboxStandIn
 {
     public class DropboxServer : IDisposable
     {

@@ -14,6 +14,7 @@ namespace PixelEngine
     {
         private int highlighted;
         private float scroll;
+        private StringBuilder rowText = new StringBuilder();
 
         public List<string> Items { get; set; }
         public float ItemHeight { get; set; }
@@ -109,7 +110,8 @@ namespace PixelEngine
                     Rectangle band = new Rectangle((int)contentLayout.Offset.X, (int)top, (int)contentLayout.Width, (int)ItemHeight);
                     PixGame.Instance.UIScene.DrawImageAbsolute(PixGame.Instance.SingleWhitePixelImage, 0.5f, ref band, TextColor * 0.25f);
                 }
-                PixGame.Instance.UIScene.DrawTextAbsolute(new StringBuilder(Items[i]), font, contentLayout.Offset.X,
+                rowText.Clear().Append(Items[i]);
+                PixGame.Instance.UIScene.DrawTextAbsolute(rowText, font, contentLayout.Offset.X,
                     top + (ItemHeight - font.RowHeight) / 2, 0.5f, TextColor * (contentLayout.Alpha * alpha), 1f);
             }
         }

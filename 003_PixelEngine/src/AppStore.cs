@@ -33,9 +33,4 @@ namespace PixelEngine
     {
         public abstract void Update(float secondsElapsed);
     }
-
-    /// <summary>
-    /// Gets the text typed into a keyboard dialog, or null when it was cancelled.
-    /// </summary>
-    public delegate void KeyboardInputCallback(string text, object userData);
 }

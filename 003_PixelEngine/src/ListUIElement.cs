@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
@@ -70,7 +71,7 @@ namespace PixelEngine
                 float childWidth, childHeight;
                 child.GetSize(out childWidth, out childHeight);
                 along += vertical ? childHeight : childWidth;
-                across = System.Math.Max(across, vertical ? childWidth : childHeight);
+                across = Math.Max(across, vertical ? childWidth : childHeight);
             }
             width = vertical ? across : along;
             height = vertical ? along : across;
@@ -101,7 +102,7 @@ namespace PixelEngine
             {
                 float size = sizes[i];
                 if (visible[i].Greedy && room > used) size += (room - used) / greedyCount;
-                size = System.Math.Max(0, System.Math.Min(size, room - position));
+                size = Math.Max(0, Math.Min(size, room - position));
 
                 Vector2 offset = contentLayout.Offset + (vertical ? new Vector2(0, position) : new Vector2(position, 0));
                 visible[i].SetLayout(new UILayout(offset, vertical ? contentLayout.Width : size,

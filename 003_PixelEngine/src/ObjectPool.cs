@@ -37,15 +37,4 @@ namespace PixelEngine
             pool.Push(obj);
         }
     }
-
-    public static class PixUtil
-    {
-        /// <summary>
-        /// The unit vector at angle radians from the X axis.
-        /// </summary>
-        public static Microsoft.Xna.Framework.Vector2 GetAngleUnitVector(float angle)
-        {
-            return new Microsoft.Xna.Framework.Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle));
-        }
-    }
 }

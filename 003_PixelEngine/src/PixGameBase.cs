@@ -1080,4 +1080,9 @@ namespace PixelEngine
 			}
 		}
     }
+
+    /// <summary>
+    /// Gets the text typed into a keyboard dialog, or null when it was cancelled.
+    /// </summary>
+    public delegate void KeyboardInputCallback(string text, object userData);
 }

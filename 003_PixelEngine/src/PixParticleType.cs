@@ -23,14 +23,4 @@ namespace PixelEngine
             return true;
         }
     }
-
-    /// <summary>
-    /// Called each frame with the seconds since the last.
-    /// </summary>
-    public delegate void UpdateAction(float secondsElapsed);
-
-    /// <summary>
-    /// Returns true when the sequence's current step is done.
-    /// </summary>
-    public delegate bool FinishCheck(ScriptedSequence sequence);
 }

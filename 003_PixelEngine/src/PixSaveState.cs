@@ -14,7 +14,7 @@ namespace PixelEngine
         private static Dictionary<string, string> values = new Dictionary<string, string>();
 
         /// <summary>
-        /// The file's form: one entry a value.
+        /// The file's form: one entry per value.
         /// </summary>
         public List<PixSaveStateEntry> Entries = new List<PixSaveStateEntry>();
 

@@ -14,11 +14,6 @@ namespace PixelEngine
         private OrderedThreadSafeList<PixObject> objects = new OrderedThreadSafeList<PixObject>();
         private Dictionary<string, OrderedThreadSafeList<PixObject>> collisionGroups = new Dictionary<string, OrderedThreadSafeList<PixObject>>();
 
-        public OrderedThreadSafeList<PixObject> Objects
-        {
-            get { return objects; }
-        }
-
         public void AddObject(PixObject obj)
         {
             objects.AddSorted(obj);

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 
 namespace PixelEngine
@@ -93,8 +94,8 @@ namespace PixelEngine
 
             float x = room.Offset.X;
             float y = room.Offset.Y;
-            width = HorizontalAlignment == EHorizontalAlignment.Stretch ? room.Width : System.Math.Min(width, room.Width);
-            height = VerticalAlignment == EVerticalAlignment.Stretch ? room.Height : System.Math.Min(height, room.Height);
+            width = HorizontalAlignment == EHorizontalAlignment.Stretch ? room.Width : Math.Min(width, room.Width);
+            height = VerticalAlignment == EVerticalAlignment.Stretch ? room.Height : Math.Min(height, room.Height);
 
             if (HorizontalAlignment == EHorizontalAlignment.Center) x += (room.Width - width) / 2;
             else if (HorizontalAlignment == EHorizontalAlignment.Right) x += room.Width - width;

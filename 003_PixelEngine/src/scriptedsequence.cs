@@ -3,6 +3,16 @@ using System;
 namespace PixelEngine
 {
     /// <summary>
+    /// Called each frame with the seconds since the last.
+    /// </summary>
+    public delegate void UpdateAction(float secondsElapsed);
+
+    /// <summary>
+    /// Returns true when the sequence's current step is done.
+    /// </summary>
+    public delegate bool FinishCheck(ScriptedSequence sequence);
+
+    /// <summary>
     /// This defines a single step for the user.
     /// </summary>
     public class SequenceStep

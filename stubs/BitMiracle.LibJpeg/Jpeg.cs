@@ -62,7 +62,7 @@ namespace BitMiracle.LibJpeg
         }
 
         /// <summary>
-        /// Each row handed on holds the samples of one output line: 3 bytes a pixel for RGB, 1 for
+        /// Each row handed on holds the samples of one output line: 3 bytes per pixel for RGB, 1 for
         /// grayscale.
         /// </summary>
         public void Decompress(Stream jpeg, IDecompressDestination destination)

@@ -9,7 +9,7 @@ namespace Sce.PlayStation.Core.Audio
 {
     public enum SoundStatus { Stopped, Playing }
 
-    public class Sound : IDisposable
+    public class Sound
     {
         internal string Name { get; private set; }
         internal double Seconds { get; private set; }
@@ -48,13 +48,9 @@ namespace Sce.PlayStation.Core.Audio
         {
             return new SoundPlayer(this);
         }
-
-        public void Dispose()
-        {
-        }
     }
 
-    public class SoundPlayer : IDisposable
+    public class SoundPlayer
     {
         Sound sound;
         Stopwatch playing = new Stopwatch();
@@ -89,10 +85,6 @@ namespace Sce.PlayStation.Core.Audio
         public void Stop()
         {
             playing.Reset();
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Sce.PlayStation.Core.Graphics
         }
     }
 
-    public class GraphicsContext : IDisposable
+    public class GraphicsContext
     {
         static readonly Stopwatch clock = Stopwatch.StartNew();
 
@@ -112,20 +112,16 @@ namespace Sce.PlayStation.Core.Graphics
                 Thread.Sleep(1);
             }
         }
-
-        public void Dispose()
-        {
-        }
     }
 
-    public class Texture2D : IDisposable
+    public class Texture2D
     {
         public int Width { get; private set; }
         public int Height { get; private set; }
         public PixelFormat Format { get; private set; }
 
         /// <summary>
-        /// The texture's pixels, row by row: 4 bytes a pixel for Rgba, 2 for Rgb565.
+        /// The texture's pixels, row by row: 4 bytes per pixel for Rgba, 2 for Rgb565.
         /// </summary>
         public byte[] Pixels { get; private set; }
 
@@ -186,17 +182,13 @@ namespace Sce.PlayStation.Core.Graphics
                 Buffer.BlockCopy(pixels, y * rowBytes, Pixels, ((dy + y) * Width + dx) * BytesPerPixel, rowBytes);
             }
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     /// <summary>
     /// Reads the vertex and fragment shader sources, so a missing file fails as on the device, and
     /// knows the uniforms they declare.
     /// </summary>
-    public class ShaderProgram : IDisposable
+    public class ShaderProgram
     {
         List<string> uniforms = new List<string>();
 
@@ -218,10 +210,6 @@ namespace Sce.PlayStation.Core.Graphics
         {
             if (index < 0 || index >= uniforms.Count)
                 throw new ArgumentOutOfRangeException("index");
-        }
-
-        public void Dispose()
-        {
         }
     }
 

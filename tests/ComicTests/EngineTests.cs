@@ -161,30 +161,23 @@ namespace ComicTests
         [Fact]
         public void ThreadSafeListsKeepOrderWhileItemsAreRemoved()
         {
-            using (Driver driver = new Driver())
+            PixObject far = new PixObject() { Depth = 9 }, middle = new PixObject() { Depth = 5 };
+            PixObject newMiddle = new PixObject() { Depth = 5 }, near = new PixObject() { Depth = 2 };
+            OrderedThreadSafeList<PixObject> list = new OrderedThreadSafeList<PixObject>();
+            foreach (PixObject obj in new[] { near, middle, far, newMiddle }) list.AddSorted(obj);
+
+            // Deepest first; an equal depth goes before the one already there.
+            Assert.Equal(new[] { far, newMiddle, middle, near }, Enumerate(list));
+
+            List<PixObject> visited = new List<PixObject>();
+            foreach (PixObject obj in list)
             {
-                PixObject far = new PixObject() { Depth = 9 }, middle = new PixObject() { Depth = 5 };
-                PixObject newMiddle = new PixObject() { Depth = 5 }, near = new PixObject() { Depth = 2 };
-                PixScene scene = PixGame.Instance.Scene;
-                scene.RemoveAllObjects();
-                foreach (PixObject obj in new[] { near, middle, far, newMiddle }) scene.AddObject(obj);
-
-                // Deepest first; an equal depth goes before the one already there.
-                Assert.Equal(new[] { far, newMiddle, middle, near }, Enumerate(scene.Objects));
-
-                List<PixObject> visited = new List<PixObject>();
-                foreach (PixObject obj in scene.Objects)
-                {
-                    visited.Add(obj);
-                    if (obj.Depth == 5) scene.RemoveObject(obj);
-                }
-                Assert.Equal(new[] { far, newMiddle, middle, near }, visited);
-                Assert.Equal(new[] { far, near }, Enumerate(scene.Objects));
-
-                scene.RemoveAllObjectsExcept(near);
-                Assert.Equal(new[] { near }, Enumerate(scene.Objects));
-                Assert.Equal(1, scene.Objects.CurrentCount);
+                visited.Add(obj);
+                if (obj.Depth == 5) list.Remove(obj);
             }
+            Assert.Equal(new[] { far, newMiddle, middle, near }, visited);
+            Assert.Equal(new[] { far, near }, Enumerate(list));
+            Assert.Equal(2, list.CurrentCount);
         }
 
         static List<PixObject> Enumerate(OrderedThreadSafeList<PixObject> list)

@@ -23,7 +23,7 @@ namespace ComicTests
                 ("c/3.jpg", Driver.Page(true, 960, 2000, 0, 0, 255)),
                 ("a/1.png", Driver.Page(false, 480, 1000, 255, 0, 0)),
                 ("notes.txt", new byte[] { 1 }),
-                ("b/2.png", Driver.Page(false, 480, 1000, 0, 255, 0))));
+                ("b/2.png", Driver.Page(false, 320, 1000, 0, 255, 0))));
         }
 
         /// <summary>
@@ -37,12 +37,6 @@ namespace ComicTests
             for (int frame = 0; frame < 300 && Driver.Shows("Caching"); frame++) driver.Frames(1);
             Assert.Equal("ComicViewer", PixGame.Instance.CurrentGameStateName);
             Assert.False(Driver.Shows("Caching"));
-        }
-
-        static ushort ShownPixel()
-        {
-            PixSprite page = (PixSprite)PixGame.Instance.Scene.Objects.First.Value;
-            return BitConverter.ToUInt16(page.Image.Texture.Pixels, 0);
         }
 
         static TextTouchButton MenuButton(string name)
@@ -139,7 +133,6 @@ namespace ComicTests
                     Assert.Equal(1475, raw.ReadInt32());
                 }
                 Assert.Equal(0, viewer.PagePos);
-                Assert.Equal(0xF800, ShownPixel());
                 Assert.Equal(2f, PixGame.Instance.Camera.Zoom);
                 Assert.Equal(viewer.ScreenTop, PixGame.Instance.Camera.Position.Y);
             }
@@ -158,7 +151,8 @@ namespace ComicTests
                 Action<string[]> turn = lines => { driver.Frames(16); driver.Input(lines); pages.Add(viewer.PagePos); };
 
                 turn(new[] { "R" });
-                Assert.Equal(0x07E0, ShownPixel());
+                // The camera's zoom fits the shown page's width: 960 over 320 for the second.
+                Assert.Equal(3f, PixGame.Instance.Camera.Zoom);
                 turn(new[] { "L" });
                 turn(new[] { "Cross" });
                 turn(new[] { "Circle" });

@@ -100,7 +100,9 @@ namespace Comic
         public float ScreenBottom
         {
             get {
-                return -ScreenTop;
+                // A page shorter than the screen gives a positive ScreenTop, and the camera stays
+                // there, the page's top at the screen's top.
+                return Math.Max(ScreenTop, -ScreenTop);
             }
         }
 

@@ -183,16 +183,18 @@ namespace PixelEngine
 			float markedX = curX;
 			
 			while (true) {
-				// Reads an empty builder at index 0.
-				char character = stringBuilder[curSpaceIndex];
+				// The end of the builder ends the last word as a space would, so that word is
+				// wrapped like the others, and an empty builder draws nothing.
+				bool isEnd = curSpaceIndex == stringBuilder.Length;
+				char character = isEnd ? ' ' : stringBuilder[curSpaceIndex];
 				bool isNewLine = character == '\n';
 				
 				if (character < ' ' || character > '~') character = '?';
 				Rectangle croppedRect = glyphs[character - 32];
 				
 				// Draws one word at a time from the marked position, once a space, newline or the
-				// last character ends it.
-				if (character == ' ' || isNewLine || curSpaceIndex == stringBuilder.Length - 1) {
+				// end ends it.
+				if (character == ' ' || isNewLine) {
 					curX = markedX;
 					for (int i = lastSpaceIndex; i < curSpaceIndex; i++) {
 						char character2 = stringBuilder[i];
@@ -203,9 +205,7 @@ namespace PixelEngine
 				
 						curX += (croppedRect2.Width + Spacing) * scale;
 					}
-					if (curSpaceIndex == stringBuilder.Length - 1) {
-						if (!isNewLine)
-							PixGame.Instance.Scene.DrawImageAbsolute(fontImage, curX, curY, depth, ref croppedRect, color, scale);
+					if (isEnd) {
 						break;
 					}
 					else {

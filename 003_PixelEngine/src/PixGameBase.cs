@@ -642,14 +642,14 @@ namespace PixelEngine
                 	
 				foreach(ImageManifestSprite sprite in entry.Sprites)
 				{
-					// Sprites share the sheet's texture and differ only in offset and size. Unlike
-					// sheets and images, sprite names are stored without namePrefix.
+					// Sprites share the sheet's texture and differ only in offset and size. Like
+					// sheets and images, sprite names are stored with namePrefix.
 					image = new PixImage(spriteSheet);
 					image.XOffset = sprite.XOffset;
 					image.YOffset = sprite.YOffset;
 					image.Width = sprite.Width;
 					image.Height = sprite.Height;
-					images[sprite.ImageName] = image;
+					images[namePrefix + sprite.ImageName] = image;
 				}
 			}
         }

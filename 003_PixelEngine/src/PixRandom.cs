@@ -64,11 +64,12 @@ namespace PixelEngine
         /// </summary>
         public float Next()
         {
-            // The product wraps in 32-bit unsigned arithmetic before the modulo, so this is not
-            // exact modular multiplication. A seed of 0 stays 0 and every later Next() returns 0.
-            seed = seed * 16807u % uint.MaxValue;
-            // The result is in [0, 1). Float rounding can bring values near the top up to 1.0.
-            return (float)seed / 4294967295.0f;
+            // The product is taken in 64 bits, so the modulo is exact. A seed of 0 stays 0 and
+            // every later Next() returns 0.
+            seed = (uint)((ulong)seed * 16807u % uint.MaxValue);
+            // The result is in [0, 1): the top 24 bits, which a float holds exactly, so values
+            // near the top do not round up to 1.0.
+            return (seed >> 8) / 16777216.0f;
         }
 
 
@@ -77,8 +78,7 @@ namespace PixelEngine
         /// </summary>
         public int Next(int maxValue)
         {
-            // Truncates toward zero, giving 0 to maxValue - 1, except that a rounded 1.0 from
-            // Next() can return maxValue.
+            // Truncates toward zero, giving 0 to maxValue - 1.
             return (int)(Next () * maxValue);
         }
 

@@ -162,12 +162,11 @@ namespace PixelEngine
             // of saying, "do x unless y happens."
             // also, dont' wait if a zero-length step is given - assume
             // that some other code will manually call NextStep
-            if (!resetStep && (steps[currentStep].FinishCheck == null || steps[currentStep].StepLengthSeconds > 0))
+            if (!resetStep && steps[currentStep].StepLengthSeconds > 0)
             {
                 // The comparison is strictly greater. A 2 s step with 0.5 s frames reaches 2.0 on
-                // frame four and ends on frame five. With no finish check, a zero length ends the
-                // step on its first update with positive elapsed time. With a finish check and
-                // zero length, only the check or NextStep ends it.
+                // frame four and ends on frame five. A zero length is never timed, so only the
+                // finish check or NextStep ends that step.
                 resetStep = stepSeconds > steps[currentStep].StepLengthSeconds;
             }
 

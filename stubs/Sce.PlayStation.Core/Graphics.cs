@@ -1,7 +1,7 @@
 // Stand-in for the PlayStation Mobile SDK's graphics (Sce.PlayStation.Core.Graphics). Headless:
 // the screen is the Vita's 960x544, drawing calls are checked and accepted but shown nowhere, and
 // SwapBuffers waits for the next 1/60 s tick as the device waits for vsync. Textures keep their
-// pixels, so what the program puts on screen can be read back.
+// pixels and vertex buffers their vertices, so what the program puts on screen can be read back.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -87,6 +87,11 @@ namespace Sce.PlayStation.Core.Graphics
         public void SetVertexBuffer(int index, VertexBuffer buffer)
         {
             vertexBuffer = buffer;
+        }
+
+        public VertexBuffer GetVertexBuffer(int index)
+        {
+            return vertexBuffer;
         }
 
         public void SetTexture(int index, Texture2D texture)
@@ -218,6 +223,11 @@ namespace Sce.PlayStation.Core.Graphics
         public int VertexCount { get; private set; }
         public int IndexCount { get; private set; }
 
+        /// <summary>
+        /// The vertices last set, so where things are drawn can be read back.
+        /// </summary>
+        public Array Vertices { get; private set; }
+
         public VertexBuffer(int vertexCount, int indexCount, params VertexFormat[] formats)
         {
             VertexCount = vertexCount;
@@ -234,6 +244,7 @@ namespace Sce.PlayStation.Core.Graphics
         {
             if (vertices.Length > VertexCount)
                 throw new ArgumentException("More vertices than the buffer holds");
+            Vertices = vertices;
         }
 
         public void Dispose()

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Microsoft.Xna.Framework;
 using PixelEngine;
+using PSMHelper;
 using Sce.PlayStation.Core.Environment;
 using Xunit;
 
@@ -146,6 +147,25 @@ namespace ComicTests
         }
 
         [Fact]
+        public void ZeroLengthStepLastsUntilNextStep()
+        {
+            List<string> started = new List<string>();
+            ScriptedSequence sequence = new ScriptedSequence()
+            {
+                Steps = new[]
+                {
+                    new SequenceStep() { StartAction = () => started.Add("waiting") },
+                    new SequenceStep() { StartAction = () => started.Add("next") }
+                }
+            };
+            sequence.Start();
+            sequence.Update(1);
+            Assert.Equal(new[] { "waiting" }, started);
+            sequence.NextStep();
+            Assert.Equal(new[] { "waiting", "next" }, started);
+        }
+
+        [Fact]
         public void RandomBucketDrawsEveryItemOnceACycle()
         {
             RandomBucket<int> bucket = new RandomBucket<int>(new PixRandom(7)).Add(1).Add(2).Add(3, 2);
@@ -156,6 +176,18 @@ namespace ComicTests
                 drawn.Sort();
                 Assert.Equal(new[] { 1, 2, 3, 3 }, drawn);
             }
+        }
+
+        [Fact]
+        public void RandomNumbersAreExactModularProductsBelowOne()
+        {
+            // 2^31 times 16807, modulo 2^32 - 1, is 2^31 + 8403; wrapped in 32 bits it stayed 2^31.
+            PixRandom random = new PixRandom(2147483648);
+            random.Next();
+            Assert.Equal(2147492051u, random.GetSeed());
+
+            // The next state, 4294967290, is just under the modulus and still draws below 10.
+            Assert.Equal(9, new PixRandom(3707466265).Next(10));
         }
 
         [Fact]
@@ -251,6 +283,42 @@ namespace ComicTests
                 driver.Frames(2);
                 Assert.Equal(18, text.ContentLayout.Width);
                 Assert.Equal(new Vector2(1, 0), new Vector2(text.PixText.X, text.PixText.Y));
+            }
+        }
+
+        [Fact]
+        public void WrappedTextStartsALineForEachWordPastTheEdge()
+        {
+            using (Driver driver = new Driver())
+            {
+                PSMHost host = PixGame.Instance.GameHost;
+                host.BeginDrawImages(false);
+                PixGame.Instance.DefaultFont.DrawString(new StringBuilder(), 0, 28, 0, 0, PixColor.White, 1);
+                PixGame.Instance.DefaultFont.DrawString(new StringBuilder("aaa bbb c"), 0, 28, 0, 0, PixColor.White, 1);
+                host.EndDrawImages();
+
+                // Glyphs are 8 wide and 6 apart, lines 8 apart: "bbb" from 24 would pass 28, and
+                // so would "c", so each starts a line. Its quad's fourth corner is the top left.
+                VertexPositionColorTexture[] drawn = (VertexPositionColorTexture[])host.GraphicsContext.GetVertexBuffer(0).Vertices;
+                Assert.Equal(new Vector3(0, 8, 0), drawn[3 * 4 + 3].Position);
+                Assert.Equal(new Vector3(0, 16, 0), drawn[6 * 4 + 3].Position);
+            }
+        }
+
+        [Fact]
+        public void ManifestPrefixNamesSheetsAndSprites()
+        {
+            using (Driver driver = new Driver())
+            {
+                ImageManifest manifest = new ImageManifest();
+                ImageManifestSpriteSheet sheet = new ImageManifestSpriteSheet() { SpriteSheetName = "ButtonCross" };
+                sheet.Sprites.Add(new ImageManifestSprite() { ImageName = "Corner", XOffset = 4, Width = 2, Height = 3 });
+                manifest.SpriteSheets.Add(sheet);
+                PixGame.Instance.LoadImageManifest(manifest, "Hd");
+
+                PixImage corner = PixGame.Instance.GetImage("HdCorner");
+                Assert.Equal(PixGame.Instance.GetImage("HdButtonCross").Texture, corner.Texture);
+                Assert.Equal(4, corner.XOffset);
             }
         }
 

@@ -215,6 +215,23 @@ namespace ComicTests
         }
 
         [Fact]
+        public void PageShorterThanTheScreenStaysPut()
+        {
+            using (Driver driver = new Driver())
+            {
+                // 1200x500 is shown 960x400, less than the screen's 544.
+                Directory.CreateDirectory("/Documents/Comics/Wide");
+                File.WriteAllBytes("/Documents/Comics/Wide/Wide.cbz", Driver.Zip(("1.png", Driver.Page(false, 1200, 500, 255, 0, 0))));
+                OpenFirstComic(driver);
+                float shown = PixGame.Instance.Camera.Position.Y;
+                driver.Input("Down");
+                Assert.Equal(shown, PixGame.Instance.Camera.Position.Y);
+                driver.Input("Up");
+                Assert.Equal(shown, PixGame.Instance.Camera.Position.Y);
+            }
+        }
+
+        [Fact]
         public void ExitKeepsTheBookmarkAndReopeningResumesThere()
         {
             using (Driver driver = new Driver())

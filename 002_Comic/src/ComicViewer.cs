@@ -343,10 +343,11 @@ namespace Comic
         {
             base.Update(secondsElapsed);
 
-            // Set once the caching thread has cached every page; ImageCachePopup waits for it.
+            // Set once the caching thread has ended, every page cached or caching stopped at one
+            // that failed; ImageCachePopup waits for it.
             if (!AllPagesLoaded)
             {
-                AllPagesLoaded = Pages.TrueForAll(page => page.IsCached);
+                AllPagesLoaded = !cacheAllThread.IsAlive;
             }
 
 			if (velocity != 0)

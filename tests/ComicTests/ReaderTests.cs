@@ -39,6 +39,12 @@ namespace ComicTests
             Assert.False(Driver.Shows("Caching"));
         }
 
+        static string Row(string gesture, int row)
+        {
+            SwipeList list = Driver.Find<SwipeList>();
+            return gesture + " " + (int)(list.ContentLayout.Offset.X + list.ContentLayout.Width / 2) + " " + (int)(list.ContentLayout.Offset.Y + (row + 0.5f) * list.ItemHeight);
+        }
+
         static TextTouchButton MenuButton(string name)
         {
             return Driver.All<TextTouchButton>().Single(button => button.Name == name);
@@ -135,6 +141,21 @@ namespace ComicTests
                 Assert.Equal(0, viewer.PagePos);
                 Assert.Equal(2f, PixGame.Instance.Camera.Zoom);
                 Assert.Equal(viewer.ScreenTop, PixGame.Instance.Camera.Position.Y);
+
+                // A page that fails to decode ends caching early, and that ends the wait too.
+                driver.Input("Start", "Triangle");
+                Directory.CreateDirectory("/Documents/Comics/Torn");
+                File.WriteAllBytes("/Documents/Comics/Torn/Torn.cbz", Driver.Zip(
+                    ("01.png", Driver.Page(false, 480, 1000, 255, 0, 0)),
+                    ("02.png", new byte[] { 7, 1, 9, 4 }),
+                    ("03.png", Driver.Page(false, 480, 1000, 0, 0, 255))));
+                // Through the main menu, so the list is read again.
+                driver.Input("Triangle", "Cross");
+                driver.Input(Row("tap", Driver.Find<SwipeList>().Items.IndexOf("Torn")));
+                OpenFirstComic(driver);
+                Assert.Equal("Torn", viewer.ComicName);
+                driver.Input("Start", "Triangle");
+                Assert.Equal("ComicSelector", PixGame.Instance.CurrentGameStateName);
             }
         }
 
@@ -263,12 +284,6 @@ namespace ComicTests
             }
         }
 
-        static string HoldRow(int row)
-        {
-            SwipeList list = Driver.Find<SwipeList>();
-            return "hold " + (int)(list.ContentLayout.Offset.X + list.ContentLayout.Width / 2) + " " + (int)(list.ContentLayout.Offset.Y + (row + 0.5f) * list.ItemHeight);
-        }
-
         [Fact]
         public void SafeModeDecodesJpegPagesIntoTheSameRawForm()
         {
@@ -280,7 +295,7 @@ namespace ComicTests
                 driver.Input("Start", "Triangle");
                 foreach (string raw in Directory.GetFiles("/Documents/Comics/Hero", "*.raw")) File.Delete(raw);
 
-                driver.Input(HoldRow(0), "Cross");
+                driver.Input(Row("hold", 0), "Cross");
                 Assert.True(ComicPage.SafeMode);
                 for (int frame = 0; frame < 300 && !ComicViewer.Instance.AllPagesLoaded; frame++) driver.Frames(1);
 
@@ -305,11 +320,11 @@ namespace ComicTests
                 driver.Input("Start", "Triangle");
 
                 // Delete Image Cache keeps only the archive.
-                driver.Input(HoldRow(0), "Down", "Down", "Cross", "Cross");
+                driver.Input(Row("hold", 0), "Down", "Down", "Cross", "Cross");
                 Assert.Equal(new[] { "/Documents/Comics/Hero/Hero.cbz" }, Directory.GetFiles("/Documents/Comics/Hero"));
 
                 // Delete Local Content removes the folder and its row.
-                driver.Input(HoldRow(0), "Down", "Cross", "Cross");
+                driver.Input(Row("hold", 0), "Down", "Cross", "Cross");
                 Assert.False(Directory.Exists("/Documents/Comics/Hero"));
                 Assert.Empty(Driver.Find<SwipeList>().Items);
             }

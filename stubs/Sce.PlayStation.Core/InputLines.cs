@@ -4,6 +4,7 @@
 //   a button name (Cross, Circle, Triangle, Square, Up, Down, Left, Right, L, R, Start, Select)
 //     presses it for one frame;
 //   tap X Y, hold X Y (held past one second), drag X1 Y1 X2 Y2 touch the screen in pixels;
+//   wait SECONDS lets that many seconds of frames pass with nothing pressed;
 //   quit closes the program as the system would.
 // While a text input dialog is open, the next line is its text (cancel cancels it).
 using System;
@@ -18,7 +19,7 @@ namespace Sce.PlayStation.Core.Environment
     public static class InputLines
     {
         const int ScreenWidth = 960, ScreenHeight = 544;
-        const int HoldFrames = 72, DragFrames = 10;
+        const int HoldFrames = 72, DragFrames = 10, FramesPerSecond = 60;
 
         struct Frame
         {
@@ -132,6 +133,13 @@ namespace Sce.PlayStation.Core.Environment
                              numbers[2] + (numbers[4] - numbers[2]) * i / DragFrames);
                 }
                 AddTouch(TouchStatus.Up, numbers[3], numbers[4]);
+            }
+            else if (numeric && words.Length == 2 && words[0] == "wait")
+            {
+                for (int i = 0; i < numbers[1] * FramesPerSecond; i++)
+                {
+                    frames.Enqueue(new Frame { Touches = new TouchData[0] });
+                }
             }
             else
             {

@@ -14,34 +14,62 @@ using Xunit;
 namespace ComicTests
 {
     /// <summary>
-    /// Builds the host and the game as AppMain does, pumps frames, feeds input lines and keeps
-    /// what the program prints. The game starts with /Documents empty, and /Documents is put back
-    /// as it was when the test ends.
+    /// Empties /Documents for a test, and puts it back as it was when the test ends.
     /// </summary>
-    public sealed class Driver : IDisposable
+    public class FreshDocuments : IDisposable
+    {
+        readonly string backup = Path.Combine(Path.GetTempPath(), "Documents-" + Guid.NewGuid());
+
+        public FreshDocuments()
+        {
+            CopyFolder("/Documents", backup);
+            EmptyDocuments();
+        }
+
+        public virtual void Dispose()
+        {
+            EmptyDocuments();
+            CopyFolder(backup, "/Documents");
+            Directory.Delete(backup, true);
+        }
+
+        static void EmptyDocuments()
+        {
+            foreach (string entry in Directory.GetFileSystemEntries("/Documents"))
+            {
+                if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
+            }
+        }
+
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string folder in Directory.GetDirectories(from)) CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+        }
+    }
+
+    /// <summary>
+    /// Builds the host and the game as AppMain does, on fresh Documents, pumps frames, feeds input
+    /// lines and keeps what the program prints.
+    /// </summary>
+    public sealed class Driver : FreshDocuments
     {
         public PSMHost Host;
         public StringWriter Output = new StringWriter();
         readonly TextWriter console = Console.Out;
-        readonly string backup = Path.Combine(Path.GetTempPath(), "Documents-" + Guid.NewGuid());
 
-        public Driver(Func<int, int, PixGame> makeGame)
+        public Driver()
         {
-            CopyFolder("/Documents", backup);
-            EmptyDocuments();
             while (!InputLines.Idle) SystemEvents.CheckEvents();
             Console.SetOut(Output);
 
             Host = new PSMHost();
             int screenWidth, screenHeight;
             Host.SetScreenScale(960, out screenWidth, out screenHeight);
-            Host.StartGame(makeGame(screenWidth, screenHeight));
+            Host.StartGame(new ComicGame(screenWidth, screenHeight));
             // A quarter second, so the first tap is not taken for the second of a double tap.
             Frames(16);
-        }
-
-        public Driver() : this((width, height) => new ComicGame(width, height))
-        {
         }
 
         public void Frames(int count)
@@ -139,27 +167,10 @@ namespace ComicTests
             return zip.ToArray();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Console.SetOut(console);
-            EmptyDocuments();
-            CopyFolder(backup, "/Documents");
-            Directory.Delete(backup, true);
-        }
-
-        static void EmptyDocuments()
-        {
-            foreach (string entry in Directory.GetFileSystemEntries("/Documents"))
-            {
-                if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
-            }
-        }
-
-        static void CopyFolder(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            foreach (string folder in Directory.GetDirectories(from)) CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+            base.Dispose();
         }
     }
 }

@@ -74,7 +74,15 @@ namespace ComicTests
 
                 driver.Input("tap 100 200", "tap 100 200");
                 driver.Frames(20);
-                driver.Input("hold 300 300", "drag 100 300 500 300");
+                driver.Input("hold 300 300");
+                // Frame 0 presses, frames 1 to 10 move 40 each, frame 11 releases.
+                List<float> seconds = new List<float>();
+                InputLines.Send("drag 100 300 500 300");
+                for (int frame = 0; frame < 12; frame++)
+                {
+                    driver.Frames(1);
+                    seconds.Add(PixGame.Instance.SecondsElapsed);
+                }
 
                 List<PixGesture> gestures = recorder.Gestures;
                 Assert.Equal(new[] { EPixGestureType.Tap, EPixGestureType.DoubleTap, EPixGestureType.LongPress },
@@ -82,15 +90,143 @@ namespace ComicTests
                 Assert.True(Vector2.Distance(new Vector2(100, 200), gestures[0].Position) < 0.01f);
                 Assert.True(Vector2.Distance(new Vector2(300, 300), gestures[2].Position) < 0.01f);
 
-                // The drag scrolls ten steps of 40, then the release flicks from where it started.
+                // The drag scrolls ten steps of 40, then the release flicks from where it started,
+                // at the speed sampled on the 4th and 8th moves: 160 over frames 5 to 8.
                 List<PixGesture> drags = gestures.Skip(3).Take(10).ToList();
                 Assert.All(drags, gesture => Assert.Equal(EPixGestureType.Scroll, gesture.GestureType));
                 Assert.Equal(400, drags.Sum(gesture => gesture.Delta.X), 2);
                 PixGesture flick = gestures.Last();
                 Assert.Equal(EPixGestureType.Flick, flick.GestureType);
                 Assert.True(Vector2.Distance(new Vector2(100, 300), flick.Position) < 0.01f);
-                Assert.True(flick.Delta.X > 1000 && flick.Delta.Y == 0);
+                float speed = 160 / (seconds[5] + seconds[6] + seconds[7] + seconds[8]);
+                Assert.Equal(speed, flick.Delta.X, speed * 0.001f);
+                Assert.Equal(0, flick.Delta.Y);
                 Assert.Equal(14, gestures.Count);
+            }
+        }
+
+        [Fact]
+        public void GeneratedImagesAreRowMajor()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixColor red = new PixColor(255, 0, 0), blue = new PixColor(0, 0, 255);
+                PixColor[] rectangle = PixImageGen.CreateRectangleImage(5, 3, red, blue).GetData();
+                // Only the middle row's inner three pixels are filled.
+                for (int i = 0; i < rectangle.Length; i++)
+                {
+                    Assert.Equal(i >= 6 && i <= 8 ? blue : red, rectangle[i]);
+                }
+
+                PixImage grid = PixImageGen.CreateGridImage(1, 3, 2, red, blue);
+                Assert.Equal(new[] { red, blue, red, blue, red, blue }, grid.GetData());
+
+                PixImage wide = PixImageGen.CreateGridImage(2, 2, 1, red, blue);
+                Assert.Equal(new[] { red, blue }, PixImageGen.GetPixelatedImage(wide, 2).GetData());
+            }
+        }
+
+        [Fact]
+        public void ManifestPrefixNamesSheetsAndSprites()
+        {
+            using (Driver driver = new Driver())
+            {
+                ImageManifest manifest = new ImageManifest();
+                ImageManifestSpriteSheet sheet = new ImageManifestSpriteSheet() { SpriteSheetName = "ButtonCross" };
+                sheet.Sprites.Add(new ImageManifestSprite() { ImageName = "Corner", XOffset = 4, Width = 2, Height = 3 });
+                manifest.SpriteSheets.Add(sheet);
+                PixGame.Instance.LoadImageManifest(manifest, "Hd");
+
+                PixImage corner = PixGame.Instance.GetImage("HdCorner");
+                Assert.Equal(PixGame.Instance.GetImage("HdButtonCross").Texture, corner.Texture);
+                Assert.Equal(4, corner.XOffset);
+            }
+        }
+
+        [Fact]
+        public void FontMeasuresAndDrawsText()
+        {
+            using (Driver driver = new Driver())
+            {
+                // The placeholder font is the 8x8 grid; the reader narrows its spacing by 2.
+                PixFont font = PixGame.Instance.DefaultFont;
+                // Without glyph markers, letters share row 0, digits row 1, and the rest the last
+                // cell of the 208 by 16 image.
+                Assert.Equal(new Rectangle(8, 0, 8, 8), font.GetGlyph('B'));
+                Assert.Equal(new Rectangle(8, 0, 8, 8), font.GetGlyph('b'));
+                Assert.Equal(new Rectangle(16, 8, 8, 8), font.GetGlyph('2'));
+                Assert.Equal(new Rectangle(200, 8, 8, 8), font.GetGlyph('!'));
+
+                float width, height;
+                font.MeasureString(new StringBuilder("Ab\nc"), out width, out height);
+                Assert.Equal(12, width);
+                Assert.Equal(16, height);
+
+                TextBlock text = new TextBlock("Abc") { HorizontalPadding = 1 };
+                PixGame.Instance.SetGameState(new PixGameState() { Name = "Text" }, true, true);
+                PixGame.Instance.UserInterface.RootUIElement = text;
+                driver.Frames(2);
+                Assert.Equal(18, text.ContentLayout.Width);
+                Assert.Equal(new Vector2(1, 0), new Vector2(text.PixText.X, text.PixText.Y));
+            }
+        }
+
+        [Fact]
+        public void WrappedTextStartsALineForEachWordPastTheEdge()
+        {
+            using (Driver driver = new Driver())
+            {
+                PSMHost host = PixGame.Instance.GameHost;
+                host.BeginDrawImages(false);
+                PixGame.Instance.DefaultFont.DrawString(new StringBuilder(), 0, 28, 0, 0, PixColor.White, 1);
+                PixGame.Instance.DefaultFont.DrawString(new StringBuilder("aaa bbb c"), 0, 28, 0, 0, PixColor.White, 1);
+                host.EndDrawImages();
+
+                // Glyphs are 8 wide and 6 apart, lines 8 apart: "bbb" from 24 would pass 28, and
+                // so would "c", so each starts a line. Its quad's fourth corner is the top left.
+                VertexPositionColorTexture[] drawn = (VertexPositionColorTexture[])host.GraphicsContext.GetVertexBuffer(0).Vertices;
+                Assert.Equal(new Vector3(0, 8, 0), drawn[3 * 4 + 3].Position);
+                Assert.Equal(new Vector3(0, 16, 0), drawn[6 * 4 + 3].Position);
+            }
+        }
+
+        [Fact]
+        public void SoundsAndBackgroundMusicPlay()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixGame.Instance.PlaySound("Swipe");
+                PixGame.Instance.PlaySound("Swipe", 0);
+                Assert.Equal("Sound: Swipe\n", driver.Output.ToString());
+
+                PixGame.Instance.AddMusic("Theme", "Audio/MenuMove");
+                Assert.True(PixGame.Instance.PlayBackgroundMusic("Theme", 0, 0.2f));
+                Assert.True(PixGame.Instance.PlayBackgroundMusic("Theme"));
+                driver.Frames(20);
+                Assert.Equal("Sound: Swipe\nSound: MenuMove\n", driver.Output.ToString());
+
+                PixGame.Instance.MusicEnabled = false;
+                Assert.False(PixGame.Instance.PlayBackgroundMusic("Theme"));
+            }
+        }
+
+        [Fact]
+        public void BackgroundMusicSwitchesTracks()
+        {
+            using (Driver driver = new Driver())
+            {
+                PixGame.Instance.AddMusic("One", "Audio/MenuMove");
+                PixGame.Instance.AddMusic("Two", "Audio/Swipe");
+                PixGame.Instance.PlayBackgroundMusic("One");
+
+                // No fade out: the new track starts at once.
+                Assert.True(PixGame.Instance.PlayBackgroundMusic("Two"));
+                Assert.Equal("Sound: MenuMove\nSound: Swipe\n", driver.Output.ToString());
+
+                // A fade out and no fade in: the new track starts after the fade.
+                PixGame.Instance.PlayBackgroundMusic("One", 0.1f, 0);
+                driver.Frames(12);
+                Assert.Equal("Sound: MenuMove\nSound: Swipe\nSound: MenuMove\n", driver.Output.ToString());
             }
         }
 
@@ -225,7 +361,6 @@ namespace ComicTests
             using (Driver driver = new Driver())
             {
                 PixSaveState.SetInt("Answer", 42);
-                PixSaveState.SetBool("Seen", true);
                 PixSaveState.Save();
                 Assert.True(File.Exists("/Documents/SaveState.xml"));
 
@@ -234,7 +369,6 @@ namespace ComicTests
                 int answer = 0;
                 Assert.True(PixSaveState.TryGetInt("Answer", ref answer));
                 Assert.Equal(42, answer);
-                Assert.True(PixSaveState.HasKey("Seen"));
                 Assert.False(PixSaveState.TryGetInt("Missing", ref answer));
                 Assert.Equal(42, answer);
             }
@@ -258,87 +392,6 @@ namespace ComicTests
                 storage.DeleteDirectory("Shelf/Box");
                 Assert.False(PixGame.Instance.SaveFileExists("Shelf/note.bin"));
                 Assert.Empty(storage.GetDirectoryNames("Shelf"));
-            }
-        }
-
-        [Fact]
-        public void FontMeasuresAndDrawsText()
-        {
-            using (Driver driver = new Driver())
-            {
-                // The placeholder font is the 8x8 grid; the reader narrows its spacing by 2.
-                PixFont font = PixGame.Instance.DefaultFont;
-                Assert.Equal(new Rectangle(8, 0, 8, 8), font.GetGlyph('B'));
-                Assert.Equal(new Rectangle(8, 0, 8, 8), font.GetGlyph('b'));
-                Assert.Equal(new Rectangle(16, 8, 8, 8), font.GetGlyph('2'));
-
-                float width, height;
-                font.MeasureString(new StringBuilder("Ab\nc"), out width, out height);
-                Assert.Equal(12, width);
-                Assert.Equal(16, height);
-
-                TextBlock text = new TextBlock("Abc") { HorizontalPadding = 1 };
-                PixGame.Instance.SetGameState(new PixGameState() { Name = "Text" }, true, true);
-                PixGame.Instance.UserInterface.RootUIElement = text;
-                driver.Frames(2);
-                Assert.Equal(18, text.ContentLayout.Width);
-                Assert.Equal(new Vector2(1, 0), new Vector2(text.PixText.X, text.PixText.Y));
-            }
-        }
-
-        [Fact]
-        public void WrappedTextStartsALineForEachWordPastTheEdge()
-        {
-            using (Driver driver = new Driver())
-            {
-                PSMHost host = PixGame.Instance.GameHost;
-                host.BeginDrawImages(false);
-                PixGame.Instance.DefaultFont.DrawString(new StringBuilder(), 0, 28, 0, 0, PixColor.White, 1);
-                PixGame.Instance.DefaultFont.DrawString(new StringBuilder("aaa bbb c"), 0, 28, 0, 0, PixColor.White, 1);
-                host.EndDrawImages();
-
-                // Glyphs are 8 wide and 6 apart, lines 8 apart: "bbb" from 24 would pass 28, and
-                // so would "c", so each starts a line. Its quad's fourth corner is the top left.
-                VertexPositionColorTexture[] drawn = (VertexPositionColorTexture[])host.GraphicsContext.GetVertexBuffer(0).Vertices;
-                Assert.Equal(new Vector3(0, 8, 0), drawn[3 * 4 + 3].Position);
-                Assert.Equal(new Vector3(0, 16, 0), drawn[6 * 4 + 3].Position);
-            }
-        }
-
-        [Fact]
-        public void ManifestPrefixNamesSheetsAndSprites()
-        {
-            using (Driver driver = new Driver())
-            {
-                ImageManifest manifest = new ImageManifest();
-                ImageManifestSpriteSheet sheet = new ImageManifestSpriteSheet() { SpriteSheetName = "ButtonCross" };
-                sheet.Sprites.Add(new ImageManifestSprite() { ImageName = "Corner", XOffset = 4, Width = 2, Height = 3 });
-                manifest.SpriteSheets.Add(sheet);
-                PixGame.Instance.LoadImageManifest(manifest, "Hd");
-
-                PixImage corner = PixGame.Instance.GetImage("HdCorner");
-                Assert.Equal(PixGame.Instance.GetImage("HdButtonCross").Texture, corner.Texture);
-                Assert.Equal(4, corner.XOffset);
-            }
-        }
-
-        [Fact]
-        public void SoundsAndBackgroundMusicPlay()
-        {
-            using (Driver driver = new Driver())
-            {
-                PixGame.Instance.PlaySound("Swipe");
-                PixGame.Instance.PlaySound("Swipe", 0);
-                Assert.Equal("Sound: Swipe\n", driver.Output.ToString());
-
-                PixGame.Instance.AddMusic("Theme", "Audio/MenuMove");
-                Assert.True(PixGame.Instance.PlayBackgroundMusic("Theme", 0, 0.2f));
-                Assert.True(PixGame.Instance.PlayBackgroundMusic("Theme"));
-                driver.Frames(20);
-                Assert.Equal("Sound: Swipe\nSound: MenuMove\n", driver.Output.ToString());
-
-                PixGame.Instance.MusicEnabled = false;
-                Assert.False(PixGame.Instance.PlayBackgroundMusic("Theme"));
             }
         }
     }

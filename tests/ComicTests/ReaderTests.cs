@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using BitMiracle.LibJpeg.Classic;
 using Comic;
 using PixelEngine;
+using StbImageWriteSharp;
 using Xunit;
 
 namespace ComicTests
@@ -51,14 +54,28 @@ namespace ComicTests
         }
 
         [Fact]
-        public void StartLoadsContentAndShowsTheMainMenu()
+        public void StartReadsAComicByInputLines()
         {
-            using (Driver driver = new Driver())
+            using (new FreshDocuments())
             {
-                Assert.Equal("MainMenu", PixGame.Instance.CurrentGameStateName);
-                Assert.Equal(24, PixGame.Instance.GetImage("ButtonPressed").Width);
-                Assert.Equal(8, PixGame.Instance.DefaultFont.RowHeight);
-                Assert.True(Driver.Shows("Comic List") && Driver.Shows("Dropbox") && Driver.Shows("About"));
+                AddHero();
+                // The built program, started as the README starts it, given the README's example.
+                ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "ComicApp.dll")
+                {
+                    WorkingDirectory = AppContext.BaseDirectory,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true
+                };
+                using (Process app = Process.Start(start))
+                {
+                    app.StandardInput.Write("Cross\nCross\nCross\nwait 2\nR\nStart\nTriangle\nquit\n");
+                    app.StandardInput.Close();
+                    // The list, the comic and Exit each sound as they are picked.
+                    Assert.Equal("Sound: MenuSelect\nSound: MenuSelect\nSound: MenuSelect\n", app.StandardOutput.ReadToEnd());
+                    app.WaitForExit();
+                    Assert.Equal(0, app.ExitCode);
+                }
+                Assert.Contains("Hero-LastRead\" Value=\"1\"", File.ReadAllText("/Documents/SaveState.xml"));
             }
         }
 
@@ -285,28 +302,40 @@ namespace ComicTests
         }
 
         [Fact]
-        public void SafeModeDecodesJpegPagesIntoTheSameRawForm()
+        public void SafeModeDecodesJpegPagesThroughLibJpeg()
         {
             using (Driver driver = new Driver())
             {
-                AddHero();
-                OpenFirstComic(driver);
-                byte[] cached = File.ReadAllBytes("/Documents/Comics/Hero/00003.raw");
-                driver.Input("Start", "Triangle");
-                foreach (string raw in Directory.GetFiles("/Documents/Comics/Hero", "*.raw")) File.Delete(raw);
+                // A 64x48 page of varied colours, whose pixels depend on the decoder.
+                byte[] pixels = new byte[64 * 48 * 3];
+                for (int i = 0; i < pixels.Length; i++) pixels[i] = (byte)(i * 37 % 251);
+                MemoryStream page = new MemoryStream();
+                new ImageWriter().WriteJpg(pixels, 64, 48, ColorComponents.RedGreenBlue, page, 75);
+                Directory.CreateDirectory("/Documents/Comics/Safe");
+                File.WriteAllBytes("/Documents/Comics/Safe/Safe.cbz", Driver.Zip(("1.jpg", page.ToArray())));
 
+                driver.Input("Cross");
                 driver.Input(Row("hold", 0), "Cross");
-                Assert.True(ComicPage.SafeMode);
-                for (int frame = 0; frame < 300 && !ComicViewer.Instance.AllPagesLoaded; frame++) driver.Frames(1);
+                OpenFirstComic(driver);
 
-                byte[] safe = File.ReadAllBytes("/Documents/Comics/Hero/00003.raw");
-                Assert.Equal(cached.Length, safe.Length);
-                Assert.Equal(cached.Take(8), safe.Take(8));
-                for (int i = 8; i < safe.Length; i += 2)
+                // The package's own decoder, under the settings SaveImage sets, in RGB565.
+                jpeg_decompress_struct decompressor = new jpeg_decompress_struct();
+                decompressor.jpeg_stdio_src(new MemoryStream(page.ToArray()));
+                decompressor.jpeg_read_header(true);
+                decompressor.Dct_method = J_DCT_METHOD.JDCT_IFAST;
+                decompressor.Do_fancy_upsampling = false;
+                decompressor.jpeg_start_decompress();
+                List<byte> expected = new List<byte>(BitConverter.GetBytes(64).Concat(BitConverter.GetBytes(48)));
+                byte[][] row = { new byte[64 * 3] };
+                while (decompressor.Output_scanline < 48)
                 {
-                    int pixel = BitConverter.ToUInt16(safe, i);
-                    Assert.True(pixel >> 11 <= 1 && ((pixel >> 5) & 63) <= 2 && (pixel & 31) >= 30, "pixel " + i);
+                    decompressor.jpeg_read_scanlines(row, 1);
+                    for (int x = 0; x < 64 * 3; x += 3)
+                    {
+                        expected.AddRange(BitConverter.GetBytes((ushort)((row[0][x] >> 3) << 11 | (row[0][x + 1] >> 2) << 5 | row[0][x + 2] >> 3)));
+                    }
                 }
+                Assert.Equal(expected, File.ReadAllBytes("/Documents/Comics/Safe/00001.raw"));
             }
         }
 

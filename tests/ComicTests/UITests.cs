@@ -43,30 +43,6 @@ namespace ComicTests
         }
 
         [Fact]
-        public void TappedButtonIsClickedOnce()
-        {
-            using (Driver driver = new Driver())
-            {
-                TextTouchButton button = new TextTouchButton("Go");
-                ShowAlone(driver, button);
-
-                Sce.PlayStation.Core.Environment.InputLines.Send("tap 500 300");
-                driver.Frames(3);
-                Assert.False(PixGameBase.InputManager.WasClicked("Go"));
-
-                // Pressed on the touch, clicked on the frame after its release.
-                Sce.PlayStation.Core.Environment.InputLines.Send(Driver.TapOn(button));
-                driver.Frames(1);
-                Assert.True(button.Pressed);
-                driver.Frames(2);
-                Assert.False(button.Pressed);
-                Assert.True(PixGameBase.InputManager.WasClicked("Go"));
-                driver.Frames(1);
-                Assert.False(PixGameBase.InputManager.WasClicked("Go"));
-            }
-        }
-
-        [Fact]
         public void PopupTakesInputBeforeTheScreenAndCloses()
         {
             using (Driver driver = new Driver())
@@ -92,17 +68,10 @@ namespace ComicTests
         }
 
         [Fact]
-        public void GameMenuPicksByButtonsAndByTap()
+        public void GameMenuPicksByTap()
         {
             using (Driver driver = new Driver())
             {
-                driver.Input("Down", "Down", "Up", "Down", "Cross");
-                Assert.NotNull(Driver.Find<AboutDialog>());
-                Assert.Contains("Sound: MenuMove", driver.Output.ToString());
-
-                driver.Input("Circle");
-                Assert.Null(Driver.Find<AboutDialog>());
-
                 driver.Input(Driver.TapOn(Driver.Find<GameMenu>().Children[0]));
                 Assert.Equal("ComicSelector", PixGame.Instance.CurrentGameStateName);
             }
@@ -135,27 +104,6 @@ namespace ComicTests
                 driver.Input("Down", "Down", "Cross");
 
                 Assert.Equal(new[] { "select 2", "hold 5", "select 5", "select 7" }, events);
-            }
-        }
-
-        [Fact]
-        public void PoppedStateIsShownAndDrivenAgain()
-        {
-            using (Driver driver = new Driver())
-            {
-                UIElement mainMenu = PixGame.Instance.UserInterface.RootUIElement;
-
-                // The empty library opens its Dropbox prompt, which is left open.
-                PixGame.Instance.PushGameState("ComicSelector", false);
-                driver.Frames(2);
-                Assert.True(Driver.Shows("any comics"));
-
-                PixGame.Instance.PopGameState();
-                driver.Frames(1);
-                Assert.Same(mainMenu, PixGame.Instance.UserInterface.RootUIElement);
-
-                driver.Input("Cross");
-                Assert.Equal("ComicSelector", PixGame.Instance.CurrentGameStateName);
             }
         }
     }

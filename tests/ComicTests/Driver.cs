@@ -82,6 +82,16 @@ namespace ComicTests
         }
 
         /// <summary>
+        /// Shows an element as the interface root under a plain game state, for one frame.
+        /// </summary>
+        public void ShowAlone(UIElement root)
+        {
+            PixGame.Instance.SetGameState(new PixGameState() { Name = "Alone" }, true, true);
+            PixGame.Instance.UserInterface.RootUIElement = root;
+            Frames(1);
+        }
+
+        /// <summary>
         /// Plays each line out, then two quiet frames.
         /// </summary>
         public void Input(params string[] lines)

@@ -69,8 +69,7 @@ namespace ComicTests
             using (Driver driver = new Driver())
             {
                 GestureRecorder recorder = new GestureRecorder() { HorizontalAlignment = EHorizontalAlignment.Stretch, VerticalAlignment = EVerticalAlignment.Stretch };
-                PixGame.Instance.SetGameState(new PixGameState() { Name = "Gestures" }, true, true);
-                PixGame.Instance.UserInterface.RootUIElement = recorder;
+                driver.ShowAlone(recorder);
 
                 driver.Input("tap 100 200", "tap 100 200");
                 driver.Frames(20);
@@ -163,9 +162,8 @@ namespace ComicTests
                 Assert.Equal(16, height);
 
                 TextBlock text = new TextBlock("Abc") { HorizontalPadding = 1 };
-                PixGame.Instance.SetGameState(new PixGameState() { Name = "Text" }, true, true);
-                PixGame.Instance.UserInterface.RootUIElement = text;
-                driver.Frames(2);
+                driver.ShowAlone(text);
+                driver.Frames(1);
                 Assert.Equal(18, text.ContentLayout.Width);
                 Assert.Equal(new Vector2(1, 0), new Vector2(text.PixText.X, text.PixText.Y));
             }

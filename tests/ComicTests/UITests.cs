@@ -11,13 +11,6 @@ namespace ComicTests
     /// </summary>
     public class UITests
     {
-        static void ShowAlone(Driver driver, UIElement root)
-        {
-            PixGame.Instance.SetGameState(new PixGameState() { Name = "Alone" }, true, true);
-            PixGame.Instance.UserInterface.RootUIElement = root;
-            driver.Frames(1);
-        }
-
         [Fact]
         public void StackAndDockLayOutByPaddingAlignmentAndGreed()
         {
@@ -32,7 +25,7 @@ namespace ComicTests
                 Dock dock = new Dock();
                 dock.Children.AddRange(new[] { stack, corner });
 
-                ShowAlone(driver, dock);
+                driver.ShowAlone(dock);
 
                 Assert.Equal(new UILayout(new Microsoft.Xna.Framework.Vector2(430, 20), 100, 50, 1), top.ContentLayout);
                 // The greedy child takes what the others leave of the 504 high stack.
@@ -94,7 +87,7 @@ namespace ComicTests
                     HorizontalAlignment = EHorizontalAlignment.Stretch,
                     VerticalAlignment = EVerticalAlignment.Stretch
                 };
-                ShowAlone(driver, list);
+                driver.ShowAlone(list);
 
                 driver.Input("tap 100 50");
                 driver.Input("hold 100 110");

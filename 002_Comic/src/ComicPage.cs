@@ -58,9 +58,17 @@ namespace Comic
                     int page = pagesToLoad[0];
                     pagesToLoad.RemoveAt(0);
 
-                    ComicViewer.Instance.Pages[page].SaveImage(!cachedPages.ContainsKey(ComicViewer.Instance.Pages[page].SaveFileName));
-                    cachedPages[ComicViewer.Instance.Pages[page].SaveFileName] = true;
-                    SaveCachedPages();
+                    try
+                    {
+                        ComicViewer.Instance.Pages[page].SaveImage(!cachedPages.ContainsKey(ComicViewer.Instance.Pages[page].SaveFileName));
+                        cachedPages[ComicViewer.Instance.Pages[page].SaveFileName] = true;
+                        SaveCachedPages();
+                    }
+                    catch
+                    {
+                        // A page that fails, such as one that does not decode, stays uncached, and
+                        // the pages after it are still cached.
+                    }
 
                     if (ComicPage.StopCaching)
                     {

@@ -127,6 +127,9 @@ namespace Comic
 			// The bookmark is keyed by comic name, so folders with the same name share it; if none
 			// is stored, reading starts at page 0.
 			PixSaveState.TryGetInt(ComicName + "-LastRead", ref bookmarkedPage);
+			// A bookmark past the last page was kept for another archive under this name, so
+			// reading starts over.
+			if (bookmarkedPage >= Pages.Count) bookmarkedPage = 0;
 
             GoToPage(bookmarkedPage);
             scene.AddObject(currentSprite);
@@ -343,8 +346,8 @@ namespace Comic
         {
             base.Update(secondsElapsed);
 
-            // Set once the caching thread has ended, every page cached or caching stopped at one
-            // that failed; ImageCachePopup waits for it.
+            // Set once the caching thread has ended, every page cached but any that failed;
+            // ImageCachePopup waits for it.
             if (!AllPagesLoaded)
             {
                 AllPagesLoaded = !cacheAllThread.IsAlive;

@@ -159,7 +159,7 @@ namespace ComicTests
                 Assert.Equal(2f, PixGame.Instance.Camera.Zoom);
                 Assert.Equal(viewer.ScreenTop, PixGame.Instance.Camera.Position.Y);
 
-                // A page that fails to decode ends caching early, and that ends the wait too.
+                // A page that fails to decode is left uncached, and the wait still ends.
                 driver.Input("Start", "Triangle");
                 Directory.CreateDirectory("/Documents/Comics/Torn");
                 File.WriteAllBytes("/Documents/Comics/Torn/Torn.cbz", Driver.Zip(
@@ -285,6 +285,14 @@ namespace ComicTests
                 Assert.Equal("ComicViewer", PixGame.Instance.CurrentGameStateName);
                 Assert.Equal(2, ComicViewer.Instance.PagePos);
                 Assert.False(Driver.Shows("Note that") || Driver.Shows("Caching"));
+
+                // The archive replaced by a shorter one: the bookmark no longer fits, and reading
+                // starts over.
+                driver.Input("Start", "Triangle");
+                File.WriteAllBytes("/Documents/Comics/Hero/Hero.cbz", Driver.Zip(("1.png", Driver.Page(false, 480, 1000, 255, 0, 0))));
+                driver.Input("Cross");
+                Assert.Equal("ComicViewer", PixGame.Instance.CurrentGameStateName);
+                Assert.Equal(0, ComicViewer.Instance.PagePos);
             }
         }
 

@@ -59,7 +59,7 @@ namespace PixelEngine
 		void SaveXml (string filename)
 		{
 			XmlSerializer xml = new XmlSerializer (typeof(PixFont));
-			using (Stream s = File.OpenWrite (filename)) {
+			using (Stream s = File.Create (filename)) {
 				xml.Serialize(s, this);
 			}
 		}

@@ -254,13 +254,14 @@ namespace PixelEngine
 
         public void RemoveFirst()
         {
-            // The count is checked before locking. An empty list does nothing.
-            if (currentCount == 0)
-                return;
-
             // Lock while we're checking and removing.
             lock (lockObject)
             {
+                // The count is checked under the lock, so two callers can't both take the last
+                // item. An empty list does nothing.
+                if (currentCount == 0)
+                    return;
+
                 // Releasing first is possible only because ReleaseObject leaves the node's links
                 // untouched, and nothing takes a node while this lock is held.
                 nodePool.ReleaseObject(first);
@@ -281,12 +282,12 @@ namespace PixelEngine
 
         public void RemoveLast()
         {
-            if (currentCount == 0)
-                return;
-
             // Lock while we're checking and removing.
             lock (lockObject)
             {
+                if (currentCount == 0)
+                    return;
+
                 nodePool.ReleaseObject(last);
 
                 if (last == first)
@@ -313,8 +314,11 @@ namespace PixelEngine
         /// <returns></returns>
         public bool Contains(T value)
         {
-            // Linear scan, done without taking the lock.
-            return (FindByValue(value) != null);
+            // Linear scan, under the lock so a node removed and reused meanwhile can't end it early.
+            lock (lockObject)
+            {
+                return (FindByValue(value) != null);
+            }
         }
 
         /// <summary>

@@ -778,6 +778,8 @@ namespace PixelEngine
 				
 				if(backgroundMusic == null)
 				{
+					// Nothing is playing, so there is nothing to fade out.
+					musicFadeOutSeconds = 0;
 					FadeMusicIn();
 					return true;
 				}

@@ -140,8 +140,9 @@ namespace PixelEngine
                 for (int y = 0; y < destHeight; y++)
                 {
                     // Each destination pixel copies the top-left source pixel of its block, with
-                    // no averaging. The source data is as wide as the source texture.
-                    SetTexturePixel(ref colorData, destWidth, x, y, GetTexturePixel(ref sourceImageData, sourceImage.ActualWidth, x * decimationFactor, y * decimationFactor));
+                    // no averaging. The source data is as wide as the source texture, and a
+                    // sub-image's region starts at its offset.
+                    SetTexturePixel(ref colorData, destWidth, x, y, GetTexturePixel(ref sourceImageData, sourceImage.ActualWidth, sourceImage.XOffset + x * decimationFactor, sourceImage.YOffset + y * decimationFactor));
                 }
             }
 

@@ -127,12 +127,13 @@ namespace PixelEngine
             // If the particle has expired, kill it!
             if (Duration > 0f && elapsed >= Duration) return false;
 
-            // If it has frames, compute the right frame.
-            if (Type.Frames != null)
+            // If it has frames, compute the right frame. A particle that never expires has no
+            // fraction of life used and keeps its first frame.
+            if (Type.Frames != null && Duration > 0f)
             {
                 // Frame index is the fraction of life used times the frame count. For example,
                 // 0.6s of 1s with 4 frames gives frame 2. Because elapsed < Duration here, the
-                // index stays below Frames.Length when Duration > 0.
+                // index stays below Frames.Length.
                 currentFrame = (int)Math.Floor(elapsed / Duration * Type.Frames.Length);
             }
 

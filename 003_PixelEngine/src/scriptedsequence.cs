@@ -136,7 +136,7 @@ namespace PixelEngine
         public override void Update(float secondsElapsed)
         {
             // don't do anything if we're stopped.
-            if (currentStep == steps.Length)
+            if (currentStep >= steps.Length)
                 return;
 
             // let all actions have an update step, even
@@ -184,8 +184,7 @@ namespace PixelEngine
         /// </summary>
         public void NextStep()
         {
-            // currentStep equal to steps.Length marks the finished state, and Update only
-            // recognises that exact value.
+            // currentStep at or past steps.Length marks the finished state.
             currentStep++;
             if (currentStep < steps.Length)
                 StartStep();

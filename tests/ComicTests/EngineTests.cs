@@ -122,6 +122,9 @@ namespace ComicTests
 
                 PixImage wide = PixImageGen.CreateGridImage(2, 2, 1, red, blue);
                 Assert.Equal(new[] { red, blue }, PixImageGen.GetPixelatedImage(wide, 2).GetData());
+                // A sub-image reads its own region of the shared data.
+                PixImage right = new PixImage(wide) { XOffset = 2, Width = 2 };
+                Assert.Equal(new[] { blue }, PixImageGen.GetPixelatedImage(right, 2).GetData());
             }
         }
 
@@ -215,7 +218,9 @@ namespace ComicTests
             {
                 PixGame.Instance.AddMusic("One", "Audio/MenuMove");
                 PixGame.Instance.AddMusic("Two", "Audio/Swipe");
-                PixGame.Instance.PlayBackgroundMusic("One");
+                // With nothing playing there is nothing to fade out: the track starts and plays on.
+                PixGame.Instance.PlayBackgroundMusic("One", 0.1f, 0);
+                driver.Frames(12);
 
                 // No fade out: the new track starts at once.
                 Assert.True(PixGame.Instance.PlayBackgroundMusic("Two"));
@@ -246,6 +251,12 @@ namespace ComicTests
 
                 driver.Frames(15);
                 Assert.Equal(0, system.ActiveParticles.CurrentCount);
+
+                // A type with no duration never expires, and its particles keep the first frame.
+                system.AddParticleType("glow", new SimplePhysicsParticle() { Frames = new[] { 0, 1 } });
+                PixParticle glow = system.Emit("glow", 10, 20, 0.5f);
+                driver.Frames(2);
+                Assert.Equal(0, glow.CurrentFrame);
             }
         }
 
@@ -297,6 +308,12 @@ namespace ComicTests
             Assert.Equal(new[] { "waiting" }, started);
             sequence.NextStep();
             Assert.Equal(new[] { "waiting", "next" }, started);
+
+            // Past the last step the sequence stays finished.
+            sequence.NextStep();
+            sequence.NextStep();
+            sequence.Update(1);
+            Assert.Equal(2, started.Count);
         }
 
         [Fact]

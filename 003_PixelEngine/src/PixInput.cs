@@ -80,7 +80,7 @@ namespace PixelEngine
     public struct PixTouchStatus
     {
         public Vector2 StartPosition;
-        public Vector2 LastPostion;
+        public Vector2 LastPosition;
         public Vector2 LastDelta;
         public float LastSecondsElapsed;
         public float TotalSecondsElapsed;

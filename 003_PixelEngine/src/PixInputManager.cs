@@ -753,7 +753,7 @@ namespace PixelEngine
                 float lengthTouch = Vector2.Distance(status.StartPosition, pixTouch.Position);
                 
                 // Force a hold to be detected if the finger hasn't been moved.
-                if (pixTouch.TouchState == EPixTouchState.Moved && pixTouch.Position == status.LastPostion)
+                if (pixTouch.TouchState == EPixTouchState.Moved && pixTouch.Position == status.LastPosition)
                 {
                     // A Moved report with no position change is turned into Held, so a resting
                     // finger can still trigger a hold.
@@ -766,7 +766,7 @@ namespace PixelEngine
                     case EPixTouchState.Moved:
 
                         // Find the change in pixels.
-                        status.LastDelta = pixTouch.Position - status.LastPostion;
+                        status.LastDelta = pixTouch.Position - status.LastPosition;
                         
                         // Handle a drag gesture.
                         HandleGesture(userInterface, new PixGesture()
@@ -778,7 +778,7 @@ namespace PixelEngine
                         });
 
                         // Make some updates.
-                        status.LastPostion = pixTouch.Position;
+                        status.LastPosition = pixTouch.Position;
                         // Once the finger has gone 30px from the start, no hold fires for the rest
                         // of the touch.
                         if (lengthTouch >= 30f)
@@ -866,7 +866,7 @@ namespace PixelEngine
                     touchStatus[pixTouch.TouchID] = new PixTouchStatus()
                     {
                         StartPosition = pixTouch.Position,
-                        LastPostion = pixTouch.Position,
+                        LastPosition = pixTouch.Position,
                         PositionOfLastVelocitySample = pixTouch.Position
                     };
                 }

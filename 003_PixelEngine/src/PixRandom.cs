@@ -115,10 +115,10 @@ namespace PixelEngine
         /// </summary>
         /// <returns>The vector.</returns>
         /// <param name="minLength">The minimum vector length.</param>
-        /// <param name="maxLengh">The maximum vector length.</param>
-        public Microsoft.Xna.Framework.Vector2 RandomVector(float minLength, float maxLengh)
+        /// <param name="maxLength">The maximum vector length.</param>
+        public Microsoft.Xna.Framework.Vector2 RandomVector(float minLength, float maxLength)
         {
-            float length = minLength + Next() * (maxLengh - minLength);
+            float length = minLength + Next() * (maxLength - minLength);
             // The angle is uniform over a full circle of 2π radians. The length is uniform too, so
             // short vectors are denser per unit of area than long ones.
             return PixUtil.GetAngleUnitVector(Next() * 6.28318548f) * length;

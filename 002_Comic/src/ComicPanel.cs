@@ -21,8 +21,8 @@ namespace Comic
 		{
 			wrapper = new Dock()
 			{
-				HorizontalAlignment = EHorizontalAlignment.Centered,
-				VerticalAlignment = EVerticalAlignment.Centered
+				HorizontalAlignment = EHorizontalAlignment.Center,
+				VerticalAlignment = EVerticalAlignment.Center
 			};
 			wrapper.BackgroundColor = PixColor.Transparent;
 			wrapper.HorizontalPadding = 12;
@@ -32,8 +32,8 @@ namespace Comic
 			base.Children.Add(
 				new NinePatch(PixGame.Instance.GetImage("PanelOutline"))
 				{
-					HorizontalAlignment = EHorizontalAlignment.Centered,
-					VerticalAlignment = EVerticalAlignment.Centered
+					HorizontalAlignment = EHorizontalAlignment.Center,
+					VerticalAlignment = EVerticalAlignment.Center
 				});
 		}
 	}

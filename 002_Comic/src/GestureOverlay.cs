@@ -16,7 +16,7 @@ namespace Comic
             // Cancel any momentum 
             switch (touch.TouchState)
             {
-                case EPixTouchState.Down:
+                case EPixTouchState.Pressed:
                     {
                         ComicViewer.Instance.SetVelocity(0);
                         break;
@@ -32,7 +32,7 @@ namespace Comic
 
             switch (gesture.GestureType)
             {
-                case EPixGestureType.Scroll:
+                case EPixGestureType.Drag:
                     {
                         // Scrolling only follows mostly-vertical drags, so a horizontal swipe does
                         // not also move the page.
@@ -77,7 +77,7 @@ namespace Comic
 
                         break;
                     }
-                case EPixGestureType.LongPress:
+                case EPixGestureType.Hold:
                     {
                         ComicViewer.Instance.ToggleMenuBar();
                         break;

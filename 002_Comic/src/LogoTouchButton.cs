@@ -16,7 +16,7 @@ namespace Comic
         public LogoTouchButton(string name, string imageName, string text)
 			: base(name)
 		{
-			HorizontalAlignment = EHorizontalAlignment.Centered;
+			HorizontalAlignment = EHorizontalAlignment.Center;
 			VerticalPadding = 5;
 			HorizontalStack stack = new HorizontalStack();
 			stack.Children.Add(new ImageElement(imageName));

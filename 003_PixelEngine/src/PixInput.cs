@@ -41,13 +41,9 @@ namespace PixelEngine
         Pressed,
         Moved,
         Held,
-        Released,
-        Down = Pressed
+        Released
     }
 
-    /// <summary>
-    /// Scroll is the drag that moves what is under the finger, LongPress the hold.
-    /// </summary>
     public enum EPixGestureType
     {
         Tap,
@@ -55,9 +51,7 @@ namespace PixelEngine
         Hold,
         Drag,
         Flick,
-        Pinch,
-        Scroll = Drag,
-        LongPress = Hold
+        Pinch
     }
 
     /// <summary>

@@ -8,8 +8,7 @@ namespace PixelEngine
         Left,
         Center,
         Right,
-        Stretch,
-        Centered = Center
+        Stretch
     }
 
     public enum EVerticalAlignment
@@ -17,8 +16,7 @@ namespace PixelEngine
         Top,
         Center,
         Bottom,
-        Stretch,
-        Centered = Center
+        Stretch
     }
 
     /// <summary>

@@ -84,7 +84,7 @@ namespace ComicTests
                 }
 
                 List<PixGesture> gestures = recorder.Gestures;
-                Assert.Equal(new[] { EPixGestureType.Tap, EPixGestureType.DoubleTap, EPixGestureType.LongPress },
+                Assert.Equal(new[] { EPixGestureType.Tap, EPixGestureType.DoubleTap, EPixGestureType.Hold },
                              gestures.Take(3).Select(gesture => gesture.GestureType));
                 Assert.True(Vector2.Distance(new Vector2(100, 200), gestures[0].Position) < 0.01f);
                 Assert.True(Vector2.Distance(new Vector2(300, 300), gestures[2].Position) < 0.01f);
@@ -92,7 +92,7 @@ namespace ComicTests
                 // The drag scrolls ten steps of 40, then the release flicks from where it started,
                 // at the speed sampled on the 4th and 8th moves: 160 over frames 5 to 8.
                 List<PixGesture> drags = gestures.Skip(3).Take(10).ToList();
-                Assert.All(drags, gesture => Assert.Equal(EPixGestureType.Scroll, gesture.GestureType));
+                Assert.All(drags, gesture => Assert.Equal(EPixGestureType.Drag, gesture.GestureType));
                 Assert.Equal(400, drags.Sum(gesture => gesture.Delta.X), 2);
                 PixGesture flick = gestures.Last();
                 Assert.Equal(EPixGestureType.Flick, flick.GestureType);

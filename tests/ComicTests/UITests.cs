@@ -21,7 +21,7 @@ namespace ComicTests
                 UIElement bottom = new UIElement() { Width = 40, Height = 30, HorizontalAlignment = EHorizontalAlignment.Right };
                 VerticalStack stack = new VerticalStack() { HorizontalAlignment = EHorizontalAlignment.Stretch, VerticalAlignment = EVerticalAlignment.Stretch, HorizontalPadding = 10, VerticalPadding = 20 };
                 stack.Children.AddRange(new[] { top, fill, bottom });
-                UIElement corner = new UIElement() { Width = 200, Height = 100, HorizontalAlignment = EHorizontalAlignment.Centered, VerticalAlignment = EVerticalAlignment.Bottom, HorizontalPadding = 5 };
+                UIElement corner = new UIElement() { Width = 200, Height = 100, HorizontalAlignment = EHorizontalAlignment.Center, VerticalAlignment = EVerticalAlignment.Bottom, HorizontalPadding = 5 };
                 Dock dock = new Dock();
                 dock.Children.AddRange(new[] { stack, corner });
 

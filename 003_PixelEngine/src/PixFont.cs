@@ -71,12 +71,9 @@ namespace PixelEngine
 			if (IsEdge(data, 0, 0)) {
 				int baseGlyph = 0;
 				while (IsEdge(data, baseGlyph, baseGlyph)) baseGlyph++;
-				rowHeight = 0;
 				rowHeight = baseGlyph;
 				while (!IsEdge(data, baseGlyph, rowHeight)) rowHeight++;
 				int x, y;
-				x = 0;
-				y = 0;
 				rowHeight = rowHeight - baseGlyph;
 				x = y = baseGlyph;
 				for (int i = 0; i < numGlyphs; i++) {
@@ -110,21 +107,21 @@ namespace PixelEngine
 				for (int i = 0; i < numGlyphs; i++) {
 					glyphs[i] = new Rectangle(width - 8, height - 8, 8, 8);
 				}
-				int z;
+				int glyph;
 				for (int i = 0; i < 26; i++) {
 					// Glyph index is the ASCII code minus the first glyph code. E.g. 'C' is 67 -
 					// 32 = 35.
-					z = i + 65 - startGlyph;
-					glyphs[z].X = i * 8;
-					glyphs[z].Y = 0;
-					z = i + 97 - startGlyph;
-					glyphs[z].X = i * 8;
-					glyphs[z].Y = 0;
+					glyph = i + 65 - startGlyph;
+					glyphs[glyph].X = i * 8;
+					glyphs[glyph].Y = 0;
+					glyph = i + 97 - startGlyph;
+					glyphs[glyph].X = i * 8;
+					glyphs[glyph].Y = 0;
 				}
 				for (int i = 0; i < 10; i++) {
-					z = i + 48 - startGlyph;
-					glyphs[z].X = i * 8;
-					glyphs[z].Y = 8;
+					glyph = i + 48 - startGlyph;
+					glyphs[glyph].X = i * 8;
+					glyphs[glyph].Y = 8;
 				}
 			}
 		}
@@ -147,7 +144,7 @@ namespace PixelEngine
 		
 		public Rectangle GetGlyph (char c)
 		{
-			return glyphs[c - 32];
+			return glyphs[c - startGlyph];
 		}
 		
 		public void DrawString (StringBuilder stringBuilder, float x, float y, float depth, PixColor color, float scale)
@@ -166,7 +163,7 @@ namespace PixelEngine
 					// Characters outside printable ASCII are drawn as '?', keeping the index
 					// within 0..94.
 					if (character < ' ' || character > '~') character = '?';
-					Rectangle croppedRect = glyphs[character - 32];
+					Rectangle croppedRect = glyphs[character - startGlyph];
 					PixGame.Instance.Scene.DrawImageAbsolute(fontImage, curX, curY, depth, ref croppedRect, color, scale);
 					curX += (croppedRect.Width + Spacing) * scale;
 				}
@@ -190,7 +187,7 @@ namespace PixelEngine
 				bool isNewLine = character == '\n';
 				
 				if (character < ' ' || character > '~') character = '?';
-				Rectangle croppedRect = glyphs[character - 32];
+				Rectangle croppedRect = glyphs[character - startGlyph];
 				
 				// Draws one word at a time from the marked position, once a space, newline or the
 				// end ends it.
@@ -199,7 +196,7 @@ namespace PixelEngine
 					for (int i = lastSpaceIndex; i < curSpaceIndex; i++) {
 						char character2 = stringBuilder[i];
 						if (character2 < ' ' || character2 > '~') character2 = '?';
-						Rectangle croppedRect2 = glyphs[character2 - 32];
+						Rectangle croppedRect2 = glyphs[character2 - startGlyph];
 						
 						PixGame.Instance.Scene.DrawImageAbsolute(fontImage, curX, curY, depth, ref croppedRect2, color, scale);
 				
@@ -260,7 +257,7 @@ namespace PixelEngine
 				else
 				{
 					if (character < ' ' || character > '~') character = '?';
-					Rectangle croppedRect = glyphs[character - 32];
+					Rectangle croppedRect = glyphs[character - startGlyph];
 					curWidth += (croppedRect.Width + Spacing) * scale;
 				}
 			}

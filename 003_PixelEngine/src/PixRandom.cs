@@ -38,7 +38,7 @@ namespace PixelEngine
         {
             // The low part of the current tick count is used. Two generators created in the same
             // tick get the same sequence.
-            seed = (uint)(System.DateTime.Now.Ticks % 4294967295);
+            seed = (uint)(System.DateTime.Now.Ticks % uint.MaxValue);
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace PixelEngine
             float length = minLength + Next() * (maxLength - minLength);
             // The angle is uniform over a full circle of 2π radians. The length is uniform too, so
             // short vectors are denser per unit of area than long ones.
-            return PixUtil.GetAngleUnitVector(Next() * 6.28318548f) * length;
+            return PixUtil.GetAngleUnitVector(Next() * Microsoft.Xna.Framework.MathHelper.TwoPi) * length;
         }
     }
 

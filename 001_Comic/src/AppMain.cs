@@ -8,17 +8,15 @@ namespace Comic
 	{
 		static void Main(string[] args)
 		{
-			PSMHost host;
-
-            host = new PSMHost();
+			PSMHost host = new PSMHost();
 
             int screenWidth, screenHeight;
             // Screen size is derived from the scale setting, so it must be read before the game is
             // built at that size.
             host.SetScreenScale(960, out screenWidth, out screenHeight);
-            ComicGame games = new ComicGame(screenWidth, screenHeight);
+            ComicGame game = new ComicGame(screenWidth, screenHeight);
 
-            host.StartGame(games);
+            host.StartGame(game);
 
             bool running;
             do

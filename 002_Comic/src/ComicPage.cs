@@ -139,7 +139,7 @@ namespace Comic
 
         public void SaveImage(bool force)
         {
-            if ((force || !PixGame.Instance.SaveFileExists(SaveFileName)))
+            if (force || !PixGame.Instance.SaveFileExists(SaveFileName))
             {
                 ComicViewer.Instance.SetDebugText("UnRar Image");
 
@@ -228,8 +228,8 @@ namespace Comic
                     image = null;
 
                     ComicViewer.Instance.SetDebugText("Resize image");
-                    float xScale = width / (float)newWidth;
-                    float yScale = height / (float)newHeight;
+                    float xScale = width / newWidth;
+                    float yScale = height / newHeight;
 
                     int srcWidth = width * 4;
                     int dstWidth = ((int)(newWidth)) * 2;
@@ -242,7 +242,7 @@ namespace Comic
                             int sy = (int)(y * yScale);
                             int ind = sy * srcWidth + sx * 4;
 
-                            UInt16 px = (UInt16)((UInt16)(imageData[ind + 2] >> 3) | (UInt16)((imageData[ind + 1] >> 2) << 5) | (UInt16)((imageData[ind] >> 3) << 11));
+                            UInt16 px = (UInt16)((imageData[ind + 2] >> 3) | ((imageData[ind + 1] >> 2) << 5) | ((imageData[ind] >> 3) << 11));
                             imageData[dstIndex] = (byte)px;
                             imageData[dstIndex + 1] = (byte)(px >> 8);
                             dstIndex += 2;

@@ -226,8 +226,7 @@ namespace Comic
             int page = 1;
             foreach (ComicPage comicPage in Pages)
             {
-                ComicPage item = comicPage;
-                item.PageNumber = page++;
+                comicPage.PageNumber = page++;
             }
 
 

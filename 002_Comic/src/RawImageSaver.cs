@@ -57,7 +57,7 @@ namespace Comic
                     for (int x = 0; x < saveWidth; x++)
                     {
                         int ind = (int)(x * xScale);
-                        px = (UInt16)((UInt16)(rowData[ind] >> 3) | (UInt16)((rowData[ind] >> 2) << 5) | (UInt16)((rowData[ind] >> 3) << 11));
+                        px = (UInt16)((rowData[ind] >> 3) | ((rowData[ind] >> 2) << 5) | ((rowData[ind] >> 3) << 11));
 
 
                         destRowData[currentCol] = (byte)px;
@@ -70,7 +70,7 @@ namespace Comic
                     for (int x = 0; x < saveWidth; x++)
                     {
                         int ind = (int)(x * xScale) * 3;
-                        px = (UInt16)((UInt16)(rowData[ind + 2] >> 3) | (UInt16)((rowData[ind + 1] >> 2) << 5) | (UInt16)((rowData[ind] >> 3) << 11));
+                        px = (UInt16)((rowData[ind + 2] >> 3) | ((rowData[ind + 1] >> 2) << 5) | ((rowData[ind] >> 3) << 11));
 
 
                         destRowData[currentCol] = (byte)px;
@@ -120,8 +120,8 @@ namespace Comic
             saveWidth = (int)newWidth;
             saveHeight = (int)newHeight;
 
-            xScale = (float)parameters.Width / (float)saveWidth;
-            yScale = (float)parameters.Height / (float)saveHeight;
+            xScale = (float)parameters.Width / saveWidth;
+            yScale = (float)parameters.Height / saveHeight;
 
             nextWriteRow = destRow = srcRow = 0;
 

@@ -160,7 +160,7 @@ namespace PixelEngine
         {
             // Alpha is content alpha times own alpha times 255, truncated: 0.5 and 0.5 give 63.75,
             // stored as 63.
-            drawable.Color = new PixColor((int)color.R, (int)color.G, (int)color.B, (int)(ContentLayout.Alpha * alpha * 255));
+            drawable.Color = new PixColor(color.R, color.G, color.B, (int)(ContentLayout.Alpha * alpha * 255));
         }
 
 		/// <summary>

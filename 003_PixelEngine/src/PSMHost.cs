@@ -370,7 +370,7 @@ public class PSMHost
 	public bool Update()
 	{
                 timer.Stop();
-                secondsElapsed = (float)timer.ElapsedTicks / (float)Stopwatch.Frequency;
+                secondsElapsed = (float)timer.ElapsedTicks / Stopwatch.Frequency;
                 timer.Reset();
                 timer.Start();
             

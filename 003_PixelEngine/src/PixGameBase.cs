@@ -335,7 +335,7 @@ namespace PixelEngine
 					loadY = screenHeight - y;
 				}
 				
-				float elapsed = (float)loadTimer.ElapsedTicks / (float)Stopwatch.Frequency;
+				float elapsed = (float)loadTimer.ElapsedTicks / Stopwatch.Frequency;
 				if(elapsed > 0.5f)
 				{
 					loadTimer.Reset();
@@ -587,31 +587,25 @@ namespace PixelEngine
 		{
 			UpdateLoading();
 			
-			object obj = null;
 			XmlSerializer serializer = new XmlSerializer(objectType);
 			
 			using(Stream stream = OpenContentStream(xmlPath))
 			{
-				obj = serializer.Deserialize(stream);
+				return serializer.Deserialize(stream);
 			}
-			
-			return obj;
 		}
 		
 		private byte[] StringToUTF8ByteArray(string pXmlString)
 		{
 			UTF8Encoding encoding = new UTF8Encoding();
-			byte[] byteArray = encoding.GetBytes(pXmlString);
-			
-			return byteArray;
+			return encoding.GetBytes(pXmlString);
 		}
 		
 		public string ReadText(string textPath)
         {
 			using(StreamReader sr = new StreamReader(gameHost.OpenContentStream(textPath)))
 			{
-				string text = sr.ReadToEnd();
-				return text;
+				return sr.ReadToEnd();
 			}
 		}
 		
@@ -622,17 +616,17 @@ namespace PixelEngine
 		
         public void LoadImageManifest(ImageManifest manifest, string namePrefix)
         {
-			PixImage dummyImage;
+			PixImage entryImage;
 			
 			foreach(ImageManifestEntry entry in manifest.Entries)
 			{
 				// The prefix applies only to the stored name; the file path uses the bare image
 				// name.
-				dummyImage = AddImage(namePrefix+entry.ImageName, Path.Combine(DefaultImagePath, entry.ImageName));
+				entryImage = AddImage(namePrefix+entry.ImageName, Path.Combine(DefaultImagePath, entry.ImageName));
 				// The used size may be smaller than the loaded texture, so the size set by the
 				// Texture setter is replaced with it.
-				dummyImage.Width = entry.UsedWidth;
-				dummyImage.Height = entry.UsedHeight;
+				entryImage.Width = entry.UsedWidth;
+				entryImage.Height = entry.UsedHeight;
 			}
 			
 			PixImage spriteSheet, image;
@@ -1064,9 +1058,7 @@ namespace PixelEngine
 			// Opened read only and not truncated.
 			using(Stream stream = OpenSaveFile(filename, true, false))
 			{
-				object rv = serializer.Deserialize(stream);
-				
-				return rv;
+				return serializer.Deserialize(stream);
 			}
 		}
 		

@@ -120,10 +120,11 @@ namespace PixelEngine
         /// </summary>
         /// <param name="downName">The button name that represents the negative direction of the input.</param>
         /// <param name="upName">The button name that represents the positive direction of the input.</param>
-        public InputAxis(string downName, string upName) { this.upName = upName;
-            // The arguments are ordered negative first, then positive, while the fields are
-            // assigned the other way round.
-            this.downName = downName; }
+        public InputAxis(string downName, string upName)
+        {
+            this.upName = upName;
+            this.downName = downName;
+        }
 
         /// <summary>
         /// Gets the value of the axis.

@@ -121,7 +121,7 @@ namespace PixelEngine
 		    indices[numVertices++] = (ushort)(face + 1);
 		    indices[numVertices++] = (ushort)(face + 2);
 
-		    face += (ushort)4;
+		    face += 4;
 		}
 
 		vertexBuffer.SetIndices(indices);
@@ -142,26 +142,24 @@ namespace PixelEngine
         {
             this.sortByDepth = sortByDepth;
 
-            Microsoft.Xna.Framework.Matrix cameraMatrixXNA = cameraTransform;
-
             Matrix4 cameraMatrix;
 
-            cameraMatrix.M11 = cameraMatrixXNA.M11;
-            cameraMatrix.M12 = cameraMatrixXNA.M12;
-            cameraMatrix.M13 = cameraMatrixXNA.M13;
-            cameraMatrix.M14 = cameraMatrixXNA.M14;
-            cameraMatrix.M21 = cameraMatrixXNA.M21;
-            cameraMatrix.M22 = cameraMatrixXNA.M22;
-            cameraMatrix.M23 = cameraMatrixXNA.M23;
-            cameraMatrix.M24 = cameraMatrixXNA.M24;
-            cameraMatrix.M31 = cameraMatrixXNA.M31;
-            cameraMatrix.M32 = cameraMatrixXNA.M32;
-            cameraMatrix.M33 = cameraMatrixXNA.M33;
-            cameraMatrix.M34 = cameraMatrixXNA.M34;
-            cameraMatrix.M41 = cameraMatrixXNA.M41;
-            cameraMatrix.M42 = cameraMatrixXNA.M42;
-            cameraMatrix.M43 = cameraMatrixXNA.M43;
-            cameraMatrix.M44 = cameraMatrixXNA.M44;
+            cameraMatrix.M11 = cameraTransform.M11;
+            cameraMatrix.M12 = cameraTransform.M12;
+            cameraMatrix.M13 = cameraTransform.M13;
+            cameraMatrix.M14 = cameraTransform.M14;
+            cameraMatrix.M21 = cameraTransform.M21;
+            cameraMatrix.M22 = cameraTransform.M22;
+            cameraMatrix.M23 = cameraTransform.M23;
+            cameraMatrix.M24 = cameraTransform.M24;
+            cameraMatrix.M31 = cameraTransform.M31;
+            cameraMatrix.M32 = cameraTransform.M32;
+            cameraMatrix.M33 = cameraTransform.M33;
+            cameraMatrix.M34 = cameraTransform.M34;
+            cameraMatrix.M41 = cameraTransform.M41;
+            cameraMatrix.M42 = cameraTransform.M42;
+            cameraMatrix.M43 = cameraTransform.M43;
+            cameraMatrix.M44 = cameraTransform.M44;
 
             FrameBuffer frameBuffer = graphicsContext.GetFrameBuffer();
             // Pixel-space orthographic projection with the view flipped so y grows downward from
@@ -193,10 +191,10 @@ namespace PixelEngine
 
             item.Vertices = new VertexPositionColorTexture[] 
             { 
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / (float)image.ActualHeight), Color = color, Position = new Vector3(x + srcRectangle.Width*scale, y + srcRectangle.Height*scale, depth) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / (float)image.ActualHeight), Color = color, Position = new Vector3(x + srcRectangle.Width*scale, y, depth) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / (float)image.ActualHeight), Color = color, Position = new Vector3(x, y + srcRectangle.Height*scale, depth) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / (float)image.ActualHeight), Color = color, Position = new Vector3(x, y, depth) }
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / image.ActualHeight), Color = color, Position = new Vector3(x + srcRectangle.Width*scale, y + srcRectangle.Height*scale, depth) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / image.ActualHeight), Color = color, Position = new Vector3(x + srcRectangle.Width*scale, y, depth) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / image.ActualHeight), Color = color, Position = new Vector3(x, y + srcRectangle.Height*scale, depth) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / image.ActualHeight), Color = color, Position = new Vector3(x, y, depth) }
             };
 
             item.Depth = depth;
@@ -215,10 +213,10 @@ namespace PixelEngine
 
             item.Vertices = new VertexPositionColorTexture[] 
             { 
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / (float)image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X + destRectangle.Width*scale, destRectangle.Y + destRectangle.Height*scale, depth) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / (float)image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X + destRectangle.Width*scale, destRectangle.Y, depth) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / (float)image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X, destRectangle.Y + destRectangle.Height*scale, depth) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / (float)image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X, destRectangle.Y, depth) }
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X + destRectangle.Width*scale, destRectangle.Y + destRectangle.Height*scale, depth) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X + destRectangle.Width*scale, destRectangle.Y, depth) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X, destRectangle.Y + destRectangle.Height*scale, depth) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / image.ActualHeight), Color = color, Position = new Vector3(destRectangle.X, destRectangle.Y, depth) }
             };
 
             item.Depth = depth;
@@ -251,10 +249,10 @@ namespace PixelEngine
 
             item.Vertices = new VertexPositionColorTexture[] 
             { 
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / (float)image.ActualHeight), Color = color, Position = RotatePoint(x, srcRectangle.Width*scale, y, srcRectangle.Height*scale, depth, origin) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / (float)image.ActualHeight), Color = color, Position = RotatePoint(x, srcRectangle.Width*scale, y, 0, depth, origin) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / (float)image.ActualHeight), Color = color, Position = RotatePoint(x, 0, y, srcRectangle.Height*scale, depth, origin) },
-                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / (float)image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / (float)image.ActualHeight), Color = color, Position = RotatePoint(x, 0, y, 0, depth, origin) }
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / image.ActualHeight), Color = color, Position = RotatePoint(x, srcRectangle.Width*scale, y, srcRectangle.Height*scale, depth, origin) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Right) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / image.ActualHeight), Color = color, Position = RotatePoint(x, srcRectangle.Width*scale, y, 0, depth, origin) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Bottom) / image.ActualHeight), Color = color, Position = RotatePoint(x, 0, y, srcRectangle.Height*scale, depth, origin) },
+                new VertexPositionColorTexture() {TextureCoordinate = new Vector2((float)(image.XOffset + srcRectangle.Left) / image.ActualWidth, (float)(image.YOffset + srcRectangle.Top) / image.ActualHeight), Color = color, Position = RotatePoint(x, 0, y, 0, depth, origin) }
             };
 
             item.Depth = depth;

@@ -161,7 +161,7 @@ namespace PixelEngine
         {
             // Only alpha is scaled and RGB passes through. Base alpha 200 with content alpha 0.5
             // gives 100. This method also sets the text position.
-            text.Color = new PixColor((int)baseColor.R, (int)baseColor.G, (int)baseColor.B, (int)((float)baseColor.A * ContentLayout.Alpha));
+            text.Color = new PixColor(baseColor.R, baseColor.G, baseColor.B, (int)(baseColor.A * ContentLayout.Alpha));
             text.X = ContentLayout.Offset.X;
             text.Y = ContentLayout.Offset.Y;
         }

@@ -1,7 +1,12 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using Microsoft.Xna.Framework; using Sce.PlayStation.Core; using Sce.PlayStation.Core.Environment; using System.Threading; using PixelEngine; using Sce.PlayStation.Core.Input;
+using Microsoft.Xna.Framework;
+using Sce.PlayStation.Core;
+using Sce.PlayStation.Core.Environment;
+using System.Threading;
+using PixelEngine;
+using Sce.PlayStation.Core.Input;
 namespace Comic
 {
     /// <summary>

@@ -1,5 +1,10 @@
 using System;
-using Microsoft.Xna.Framework; using Sce.PlayStation.Core; using Sce.PlayStation.Core.Environment; using System.Threading; using PixelEngine; using Sce.PlayStation.Core.Input;
+using Microsoft.Xna.Framework;
+using Sce.PlayStation.Core;
+using Sce.PlayStation.Core.Environment;
+using System.Threading;
+using PixelEngine;
+using Sce.PlayStation.Core.Input;
 
 namespace Comic
 {

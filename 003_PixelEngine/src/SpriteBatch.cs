@@ -106,20 +106,20 @@ namespace PixelEngine
 
 		// Only indices past the old size are filled, since the ones before it are kept by
 		// Array.Resize.
-		ushort numVertices = (ushort)(currentBatchSize * 6);
+		ushort numIndices = (ushort)(currentBatchSize * 6);
 		ushort face = (ushort)(currentBatchSize * 4);
 
-		while (numVertices < roundedUpSize*6)
+		while (numIndices < roundedUpSize*6)
 		{
 		    // Two triangles per quad, 2-1-0 and 3-1-2, matching the vertex order in Draw: 0
 		    // bottom-right, 1 top-right, 2 bottom-left, 3 top-left.
-		    indices[numVertices++] = (ushort)(face + 2);
-		    indices[numVertices++] = (ushort)(face + 1);
-		    indices[numVertices++] = (ushort)(face + 0);
+		    indices[numIndices++] = (ushort)(face + 2);
+		    indices[numIndices++] = (ushort)(face + 1);
+		    indices[numIndices++] = (ushort)(face + 0);
 
-		    indices[numVertices++] = (ushort)(face + 3);
-		    indices[numVertices++] = (ushort)(face + 1);
-		    indices[numVertices++] = (ushort)(face + 2);
+		    indices[numIndices++] = (ushort)(face + 3);
+		    indices[numIndices++] = (ushort)(face + 1);
+		    indices[numIndices++] = (ushort)(face + 2);
 
 		    face += 4;
 		}

@@ -721,8 +721,8 @@ namespace PixelEngine
             // Update the status of a tracked status.
             if (touchStatus.ContainsKey(pixTouch.TouchID))
             {
-                // PixTouchStatus is copied out here, as the write-back below suggests it is a
-                // struct. Changes only stick when it is written back into the dictionary.
+                // PixTouchStatus is a struct, so this is a copy. Changes only stick when it is
+                // written back into the dictionary.
                 PixTouchStatus status = touchStatus[pixTouch.TouchID];
                 
                 // Update seconds elapsed.

@@ -55,9 +55,9 @@ namespace PixelEngine
                     break;
             }
 
-            // The 0.5 offset suggests PSM reports positions centered on zero (about -0.5 to 0.5).
-            // Adding it shifts them to 0 to 1 before scaling, so -0.5 maps to 0 and 0.5 maps to
-            // the full screen width or height.
+            // PSM reports positions centred on zero, from -0.5 to 0.5. Adding 0.5 shifts them to 0
+            // to 1 before scaling, so -0.5 maps to 0 and 0.5 maps to the full screen width or
+            // height.
             Vector2 position = new Vector2((psmTouch.X + 0.5f) * PixGame.Instance.ScreenWidth, (psmTouch.Y + 0.5f) * PixGame.Instance.ScreenHeight);
 
             return new PixTouch() { Position = position, TouchState = touchState, TouchID = psmTouch.ID };

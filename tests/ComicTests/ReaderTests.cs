@@ -12,7 +12,7 @@ using Xunit;
 namespace ComicTests
 {
     /// <summary>
-    /// The reader's jobs, through the program as AppMain joins it, driven by input lines.
+    /// What the reader does, through the program as AppMain joins it, driven by input lines.
     /// </summary>
     public class ReaderTests
     {
